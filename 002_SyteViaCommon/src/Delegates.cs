@@ -9,6 +9,7 @@ namespace SyteVia.Common
     /// </summary>
     public delegate void FileFinishedExtracting(object sender, string fileName);
     public delegate void ExtractionFinishedEventHandler(object sender, ExtractionFinishedEventArgs e);
+    public delegate void ProgressChangedEventHandler(object sender, ProgressEventArgs e);
 
     #endregion
 

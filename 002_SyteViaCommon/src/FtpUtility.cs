@@ -112,7 +112,7 @@ namespace SyteVia.Common
                     {
                         // A skip is reported through the progress event rather than success, and
                         // returns false so the file is not added to the uploaded list.
-                        opParameters.OnFileOperationProgress(new FtpFileOperationEventArgs(file.FullName, operation));
+                        opParameters.OnFileOperationSkipping(new FtpFileOperationEventArgs(file.FullName, operation));
                         return false;
                     }
                 }
@@ -121,11 +121,11 @@ namespace SyteVia.Common
                 // only about files that will really be sent.
                 cancelArgs = new FtpFileOperationCancelEventArgs(file.FullName, operation);
 
-                opParameters.OnFileOperationCancel(cancelArgs);
+                opParameters.OnFileOperationStarting(cancelArgs);
 
                 if (cancelArgs.Cancel)
                 {
-                    opParameters.OnFileOperationProgress(new FtpFileOperationEventArgs(file.FullName, operation));
+                    opParameters.OnFileOperationSkipping(new FtpFileOperationEventArgs(file.FullName, operation));
                     return false;
                 }
             }
@@ -185,7 +185,7 @@ namespace SyteVia.Common
                     result = true;
 
                     if (parameters is FtpOperationParameters)
-                        ((FtpOperationParameters)parameters).OnFileOperationSuccess(new FtpFileOperationEventArgs(file.FullName, operation));
+                        ((FtpOperationParameters)parameters).OnFileOperationComplete(new FtpFileOperationEventArgs(file.FullName, operation));
                 }
             }
             catch (FtpFileOperationException)
@@ -323,7 +323,7 @@ namespace SyteVia.Common
             {
                 cancelArgs = new FtpFileOperationCancelEventArgs(file.FullName, operation);
 
-                ((FtpOperationParameters)parameters).OnFileOperationCancel(cancelArgs);
+                ((FtpOperationParameters)parameters).OnFileOperationStarting(cancelArgs);
 
                 // A cancelled download raises no progress event, while a cancelled upload does.
                 if (cancelArgs.Cancel)
@@ -356,7 +356,7 @@ namespace SyteVia.Common
             }
 
             if (parameters is FtpOperationParameters)
-                ((FtpOperationParameters)parameters).OnFileOperationSuccess(new FtpFileOperationEventArgs(file.FullName, operation));
+                ((FtpOperationParameters)parameters).OnFileOperationComplete(new FtpFileOperationEventArgs(file.FullName, operation));
 
             return true;
         }

@@ -1,6 +1,5 @@
 using System.Management;
 using System.Windows.Forms;
-using ExceptionLogging;
 
 namespace SyteVia.Common
 {

@@ -3,7 +3,6 @@ using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
 using System.Xml.Serialization;
-using SyteVia.Common.Resources;
 using SyteVia.Common.Serialization;
 
 namespace SyteVia.Common.Client {

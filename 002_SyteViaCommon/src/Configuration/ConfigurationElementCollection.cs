@@ -41,15 +41,16 @@ namespace SyteVia.Common.Configuration
             // Typed access by element name; subclasses define the key through GetElementKey.
             get
             {
-                // The cast relies on every stored element being a T; the base indexer returns null
-                // for an unknown name, and the cast passes that null through.
-                return (T)base[name];
+                // The cast relies on every stored element being a T; BaseGet returns null for an
+                // unknown name, and the cast passes that null through.
+                return (T)BaseGet(name);
             }
             set
             {
-                // Assigning by name goes to the base class setter, so whatever rules it applies to
-                // writes by name also apply here.
-                base[name] = value;
+                // Replaces the element of that name in place, or adds it when there is none.
+                int index = BaseIndexOf(BaseGet(name));
+                if (index >= 0) BaseRemoveAt(index);
+                BaseAdd(index, value);
             }
         }
         #endregion

@@ -14,7 +14,7 @@ namespace SyteVia.Common.Serialization
     /// </summary>
     /// <typeparam name="KeyType">Type of dictionary key to use in internal dictionary.</typeparam>
     /// <typeparam name="ValueType">Type of dictionary value to use in internal dictionary.</typeparam>
-    public abstract class SerializableDictionaryBase<KeyType, ValueType> : CloneableDictionaryBase<KeyType, ValueType>
+    public abstract class SerializableDictionaryBase<KeyType, ValueType> : CloneableDictionaryBase<KeyType, ValueType>, IXmlSerializable
         where ValueType : class
     {
         #region Static Methods

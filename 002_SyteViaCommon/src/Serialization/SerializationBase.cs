@@ -20,7 +20,7 @@ namespace SyteVia.Common.Serialization
 	[Serializable()]
 	[System.Xml.Serialization.XmlInclude(typeof(SyteVia.Common.Types.CloneableBase))]
 	[TypeConverter(typeof(SerializationBaseXmlTypeConverter))]
-	public abstract class SerializationBase : CloneableBase
+	public abstract class SerializationBase : CloneableBase, IXmlSerializable
 	{
 		/// <summary>
 		/// Taken from SerializationUtility so callers here and callers of the utility share the

@@ -1,7 +1,6 @@
 using System.Web.Script.Serialization;
 using System.Xml.Serialization;
 using SyteVia.Common.Serialization;
-using SyteVia.SharedLibraries;
 
 namespace SyteVia.Common.TypeConverters
 {

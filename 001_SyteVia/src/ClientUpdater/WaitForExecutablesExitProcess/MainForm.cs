@@ -8,10 +8,11 @@ using System.Diagnostics;
 using System.Threading;
 
 using SyteVia.ClientUpdater.Library;
-using Microsoft.ExceptionMessageBox;
 
 namespace SyteVia.ClientUpdater.WaitForExecutablesExitProcess
 {
+    using Common = SyteVia.ClientUpdater.Library.Common;
+
     public partial class MainForm : Form
     {
 		#region Fields (9)

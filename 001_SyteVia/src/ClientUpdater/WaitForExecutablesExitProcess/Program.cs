@@ -10,6 +10,8 @@ using Microsoft.ApplicationBlocks.Updater;
 
 namespace SyteVia.ClientUpdater.WaitForExecutablesExitProcess
 {
+    using Common = SyteVia.ClientUpdater.Library.Common;
+
     /// <summary>
     /// Entry point for the update helper: waits for listed programs and locks, resumes pending
     /// updates, then starts programs or asks for a restart.
