@@ -1,3 +1,5 @@
+extern alias Updater;
+
 using System;
 using System.Diagnostics;
 using System.IO;
@@ -6,12 +8,12 @@ using System.Xml;
 using System.Xml.Serialization;
 using Microsoft.ApplicationBlocks.Updater;
 using Microsoft.ApplicationBlocks.Updater.Configuration;
-using SyteVia.ClientUpdater.Library;
+using Updater::SyteVia.ClientUpdater.Library;
 using Xunit;
 
 namespace SyteVia.Tests.ClientUpdater
 {
-    using Common = SyteVia.ClientUpdater.Library.Common;
+    using Common = Updater::SyteVia.ClientUpdater.Library.Common;
 
     public class CommonTests
     {

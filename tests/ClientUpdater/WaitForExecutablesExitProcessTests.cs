@@ -1,3 +1,5 @@
+extern alias Updater;
+
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -6,7 +8,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
-using SyteVia.ClientUpdater.Library;
+using Updater::SyteVia.ClientUpdater.Library;
 using SyteVia.ClientUpdater.WaitForExecutablesExitProcess;
 using SyteVia.Common.Serialization;
 using Xunit;

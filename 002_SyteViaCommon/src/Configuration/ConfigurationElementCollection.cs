@@ -47,10 +47,9 @@ namespace SyteVia.Common.Configuration
             }
             set
             {
-                // Replaces the element of that name in place, or adds it when there is none.
-                int index = BaseIndexOf(BaseGet(name));
-                if (index >= 0) BaseRemoveAt(index);
-                BaseAdd(index, value);
+                // Replaces the element of that name, or adds it when there is none.
+                BaseRemove(name);
+                BaseAdd(value);
             }
         }
         #endregion

@@ -260,7 +260,7 @@ namespace SyteVia.Common.Types
             // Base class elements are written before this class's elements.
             base.WriteXmlElements(helper);
             helper.WriteElement("id", ID);
-            helper.WriteElement("guid", GUID);
+            helper.WriteElementNullableGuid("guid", GUID);
             helper.WriteElement("insertedBy", InsertedBy);
             helper.WriteElement("insertedDate", InsertedDate);
             helper.WriteElement("updatedBy", UpdatedBy);
