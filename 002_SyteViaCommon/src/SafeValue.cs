@@ -1585,7 +1585,7 @@ namespace SyteVia.Common
 
       /// <summary>
       /// Attempts to convert a value to a specified value object. If no value is passed no conversion is attempted.
-      /// If a conversion error occurs or an invalid value is passed null is returned.
+      /// If a conversion error occurs or an invalid value is passed the type's default value (null for reference types) is returned.
       /// </summary>
       /// <param name="value">The value to convert</param>
       /// <param name="convertToType">The type we are trying to convert our value to.
@@ -1593,14 +1593,13 @@ namespace SyteVia.Common
       /// <returns>Object</returns>
       public static object Generic(object value, Type convertToType)
       {
-          // A null default means a failed conversion gives null. Asking for a value type such as
-          // int would then throw when the default is unboxed below, so callers wanting a value
-          // type should pass a default.
-          return Generic(value, null, convertToType);
+          // The default is the target type's own default: null for reference and nullable types,
+          // zero or false for other value types.
+          return Generic(value, (convertToType != null && convertToType.IsValueType) ? Activator.CreateInstance(convertToType) : null, convertToType);
       }
       /// <summary>
       /// Attempts to convert a value to a specified value object. If no value is passed no conversion is attempted.
-      /// If a conversion error occurs or an invalid value is passed null is returned.
+      /// If a conversion error occurs or an invalid value is passed the default value is returned.
       /// </summary>
       /// <param name="value">The value to convert</param>
       /// <param name="convertToType">The type we are trying to convert our value to.
@@ -1609,10 +1608,9 @@ namespace SyteVia.Common
       /// <returns>Object. If fails to convert, returns the default value</returns>
       public static object Generic(object value, object defaultValue, Type convertToType)
       {
-          // This returns null rather than defaultValue, so a null or DBNull input ignores the
-          // caller's default. Generic<T> returns the default instead.
+          // A null or DBNull input gives the caller's default, as Generic<T> does.
           if (IsNull(value))
-              return null;
+              return defaultValue;
 
           // With no target type there is nothing to convert to, so the input is returned as it is.
           if (IsNull(convertToType))
@@ -1655,8 +1653,6 @@ namespace SyteVia.Common
           if (convertToType == typeof(string))
               return String(value, (string)defaultValue);
 
-          // Unboxing a null default into a value type throws NullReferenceException. This is why
-          // value-type targets need the caller to pass a default.
           if (convertToType == typeof(int))
               return Integer(value, (int)defaultValue);
 

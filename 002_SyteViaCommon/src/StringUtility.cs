@@ -111,16 +111,16 @@ namespace SyteVia.Common
                     input = input.TrimEnd();
                     if (input.Length > length)
                     {
-                        // The result keeps the final two characters after the dots and is
-                        // shortened by one more, so "Is it ready now?" with length 10 becomes "Is
-                        // it r..." plus "w?", 12 characters in all.
+                        // The result keeps the final two characters after the dots, and they count
+                        // toward the length, so "Is it ready now?" with length 10 becomes "Is
+                        // it...w?".
                         if (input.EndsWith("?") || input.EndsWith("!"))
                         {
                             tokens = input.Substring(input.Length - 2);
-                            length--;
+                            length -= tokens.Length;
                         }
                         // The dots count toward the requested length, so length must be at least 3
-                        // (4 with a ? or !) or Substring gets a negative length.
+                        // (5 with a ? or !) or Substring gets a negative length.
                         length -= "...".Length;
                         return input.Substring(0, length) + "..." + tokens;
                     }
@@ -395,9 +395,18 @@ namespace SyteVia.Common
                         continue;
                     }
 
+                    // Closing brackets of the same piece go after the quotes, so "(usb)" becomes
+                    // (\"usb*\").
+                    endBrackets = string.Empty;
+                    while (piece.EndsWith(")"))
+                    {
+                        piece = piece.Substring(0, piece.Length - 1);
+                        endBrackets += ")";
+                    }
+
                     // An opening-bracket term takes only a trailing wildcard, so "(driver" becomes
                     // (\"driver*\", and it still gets the AND check at the end of the loop.
-                    predicate.Add(string.Format("{0}\"{1}*\"", startBrackets, piece.Trim()));
+                    predicate.Add(string.Format("{0}\"{1}*\"{2}", startBrackets, piece.Trim(), endBrackets));
                 }
                 else if (piece.EndsWith(")"))
                 {
@@ -415,9 +424,6 @@ namespace SyteVia.Common
                         predicate.Add(endBrackets);
                     else
                         predicate.Add(string.Format("\"{0}*\"{1}", piece.Trim(), endBrackets));
-                    // A closing-bracket term never adds AND after itself, so terms following it
-                    // must be joined by an explicit expression.
-                    continue;
                 }
                 else if (IsExpression(piece))
                 {
@@ -473,7 +479,7 @@ namespace SyteVia.Common
         public static string RemoveDuplicateWords(string value)
         {
             // Only immediate repeats are removed, compared without case: "the The the cat" becomes
-            // "the the cat", since each skip moves past just one word.
+            // "the cat".
             string[] pieces = value.Trim().Split(new char[] { ' ' });
             StringBuilder sb = new StringBuilder(pieces.Length);
 
@@ -485,8 +491,8 @@ namespace SyteVia.Common
                 // Check to make sure we're not at the end
                 if (i != pieces.Length - 1)
                 {
-                    // Skip the next word when it is the same as the current word
-                    if (string.Compare(pieces[i], pieces[i + 1], true) == 0)
+                    // Skip the next words while they are the same as the current word
+                    while (i != pieces.Length - 1 && string.Compare(pieces[i], pieces[i + 1], true) == 0)
                         i++;
                 }
             }
@@ -747,9 +753,8 @@ namespace SyteVia.Common
                         tempWord = CapitalizeFirstLetter(tempWord);
                         break;
                 }
-                // A space is put before every word, so the result always starts with a space, and
-                // "and" and "or" stay lower case.
-                normalizedSentence = normalizedSentence + " " + tempWord;
+                // Words are joined by one space, and "and" and "or" stay lower case.
+                normalizedSentence = (i == 0) ? tempWord : normalizedSentence + " " + tempWord;
             }
             return normalizedSentence;
         }
