@@ -225,6 +225,8 @@ namespace SyteVia.Common.Communication
                 // Silent retry applies if either the caller or the instance asks for it.
                 var rargs = new RetryEventArgs(retryFunction, isRetryFunctionAsync, arguments, ex, additionalState, silentRetry || SilentRetry, retryDelayTimeSpan, maxRetryCount, currentRetryCount + 1);
                 Retry(this, rargs);
+                RetryFunctionCalled = rargs.RetryFunctionCalled;
+                RetryFunctionReturnValue = rargs.RetryFunctionReturnValue;
                 result = rargs;
             }
             finally

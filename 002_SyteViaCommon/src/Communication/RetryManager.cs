@@ -336,8 +336,9 @@ namespace SyteVia.Common.Communication
 
             WebException webEx = (WebException)ex;
 
-            // The entry may hold a Uri or a string. A string that cannot be parsed leaves uri
-            // null, and the check falls through to the status test.
+            // The entry may hold a Uri or a string. A string that cannot be parsed as an absolute
+            // address, or a relative Uri, has no host, and the check falls through to the status
+            // test.
             if (webEx.Data.Contains("URI"))
             {
                 Uri uri = webEx.Data["URI"] as Uri;
@@ -349,7 +350,7 @@ namespace SyteVia.Common.Communication
                         string strUri = webEx.Data["URI"] as string;
                         if (!string.IsNullOrEmpty(strUri))
                         {
-                            Uri.TryCreate(strUri, UriKind.RelativeOrAbsolute, out uri);
+                            Uri.TryCreate(strUri, UriKind.Absolute, out uri);
                         }
                     }
                     catch
@@ -357,7 +358,7 @@ namespace SyteVia.Common.Communication
                     }
                 }
 
-                if (uri != null)
+                if (uri != null && uri.IsAbsoluteUri)
                 {
                     // Upper-cased because the host keys below are stored in upper case and the
                     // dictionary uses the default, case-sensitive comparer.
