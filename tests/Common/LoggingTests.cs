@@ -52,9 +52,13 @@ namespace SyteVia.Tests.Common
             return new EventLog("Application").Entries.Cast<EventLogEntry>().Where(e => e.Source == source).ToArray();
         }
 
-        private static string UseEventLog(string productName)
+        static LoggingTests()
         {
             Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", "local:" + Gui.NewFolder());
+        }
+
+        private static string UseEventLog(string productName)
+        {
             new TestStaticConfig("Acme", productName).SetAsSingletonInstance();
             return productName;
         }
