@@ -187,20 +187,8 @@ namespace SyteVia.Common
                             if (osInfo == null)
                                 continue;
 
-                            if (supportedOnly)
-                            {
-                                // Unsupported entries and the Unknown and AllOperatingSystems
-                                // values are dropped here only when supportedOnly is true on the
-                                // very first call.
-                                if (!osInfo.IsSupported ||
-                                    osInfo.OperatingSystemEnum == OperatingSystems.Unknown ||
-                                    osInfo.OperatingSystemEnum == OperatingSystems.AllOperatingSystems)
-                                    continue;
-                            }
-
-                            // The main dictionary is filled only once, so whichever supportedOnly
-                            // value the first caller passes decides its contents for every later
-                            // caller, including callers that ask for all entries.
+                            // The main dictionary holds every entry; supportedOnly filters a copy
+                            // below.
                             if (!operatingSystemInfoDictionary.ContainsKey(os))
                                 operatingSystemInfoDictionary.Add(os, osInfo);
                             else
@@ -209,7 +197,18 @@ namespace SyteVia.Common
                     }
                 }
             }
-            return operatingSystemInfoDictionary;
+
+            if (!supportedOnly)
+                return operatingSystemInfoDictionary;
+
+            // Unsupported entries and the Unknown and AllOperatingSystems values are left out.
+            Dictionary<OperatingSystems, OperatingSystemInfo> supported = new Dictionary<OperatingSystems, OperatingSystemInfo>();
+            foreach (KeyValuePair<OperatingSystems, OperatingSystemInfo> pair in operatingSystemInfoDictionary)
+            {
+                if (pair.Value.IsSupported && pair.Key != OperatingSystems.Unknown && pair.Key != OperatingSystems.AllOperatingSystems)
+                    supported.Add(pair.Key, pair.Value);
+            }
+            return supported;
         }
 
         public static Dictionary<OperatingSystems, OperatingSystemInfo> GetOperatingSystems(OperatingSystems? os)
@@ -711,6 +710,14 @@ namespace SyteVia.Common
             this.supersededByOs = supersededByOs;
             this.replacesOs = replacesOs;
             this.isSupported = isSupported;
+        }
+
+        /// <summary>
+        /// The form that an attribute can be given: a minor version always, no product type.
+        /// </summary>
+        public OperatingSystemInfo(long bitFlag, string abbreviation, string friendlyName, string shortName, PlatformID platform, int majorVersion, int minorVersion, bool is64Bit, OperatingSystems supersededByOs, OperatingSystems replacesOs, bool isSupported)
+            : this(bitFlag, abbreviation, friendlyName, shortName, platform, majorVersion, (int?)minorVersion, null, is64Bit, supersededByOs, replacesOs, isSupported)
+        {
         }
 
         #endregion Constructor
