@@ -64,6 +64,24 @@ namespace SyteVia.Tests
         }
 
         /// <summary>
+        /// Runs the action in an application domain of its own: under Mono, saving application
+        /// settings or calling System.Web reloads the host's configuration, which would hide the
+        /// test configuration from the tests that follow.
+        /// </summary>
+        public static void InOwnDomain(CrossAppDomainDelegate action)
+        {
+            AppDomain domain = AppDomain.CreateDomain("Isolated", null, AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                domain.DoCallBack(action);
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+        }
+
+        /// <summary>
         /// A new empty folder under the temp folder.
         /// </summary>
         public static string NewFolder()

@@ -98,7 +98,7 @@ namespace SyteVia.Tests.Common
 
             Assert.Equal("example.com", StringUtility.GetDomainFromUrl("http://www.shop.example.com/a"));
             Assert.Equal("10.0.0.1", StringUtility.GetDomainFromUrl("http://10.0.0.1/a"));
-            Assert.Equal("2", StringUtility.ParseQueryString("a=1&b=2")["b"]);
+            Gui.InOwnDomain(() => Assert.Equal("2", StringUtility.ParseQueryString("a=1&b=2")["b"]));
             Assert.Equal("Hello", StringUtility.CapitalizeFirstLetter("hELLO"));
             Assert.Equal("Salt and Pepper", StringUtility.CapitalizeFirstLetterSentence("SALT AND pepper"));
             Assert.True(StringUtility.IsNumericString("12.5"));

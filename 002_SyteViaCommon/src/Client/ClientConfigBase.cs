@@ -539,7 +539,7 @@ namespace SyteVia.Common.Client
                 if (thisNew != null)
                 {
                     CopyFrom(thisNew);
-                    thisNew.IsLoaded = true;
+                    IsLoaded = true;
                 }
             }
             catch (TargetInvocationException ex)
