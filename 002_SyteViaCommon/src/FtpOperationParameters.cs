@@ -41,9 +41,9 @@ public class FtpOperationParameters : FtpConnectionParameters
         // before, which is null for a new instance.
         if (!string.IsNullOrEmpty(fileExtensions))
         {
-            // Dots are stripped before splitting, so ".txt, .csv" and "txt|csv" give the same
-            // entries; a space after a comma stays part of the next entry, giving " csv".
-            string[] extensions = fileExtensions.Replace(".", "").Split(new[] { ',', '|', ';' }, StringSplitOptions.RemoveEmptyEntries);
+            // Dots and spaces are stripped before splitting, so ".txt, .csv" and "txt|csv" give the
+            // same entries.
+            string[] extensions = fileExtensions.Replace(".", "").Replace(" ", "").Split(new[] { ',', '|', ';' }, StringSplitOptions.RemoveEmptyEntries);
             FileExtensions = extensions;
         }
     }

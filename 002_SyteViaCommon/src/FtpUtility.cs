@@ -290,8 +290,12 @@ namespace SyteVia.Common
             if (!IOUtility.PathExists(parameters.LocalPath))
                 throw new ArgumentException(string.Format("The local path '{0}' does not exist", parameters.LocalPath));
 
-            // Only validates; no transfer is started and the result is always null.
-            return null;
+            // The server's files under ServerPath land in LocalPath, which must be a folder.
+            List<string> downloadedFiles = new List<string>();
+
+            FtpDownloadDirectory(parameters, new DirectoryInfo(parameters.LocalPath), downloadedFiles);
+
+            return downloadedFiles.ToArray();
         }
 
         /// <summary>
@@ -307,52 +311,72 @@ namespace SyteVia.Common
             byte[] buff;
             int contentLen;
             FileStream destinationFileStream;
-            Stream requestStream;
+            Stream responseStream;
+            FtpOperationParameters opParameters;
             FtpFileOperationCancelEventArgs cancelArgs;
 
             const string operation = "Download";
 
             if (file == null) return false;
 
-            if (file.Exists == false) return false;
-
-            // Get the remote FTP path
-            ftpPath = FtpGetServerFilePath(parameters, file.FullName);
+            // Get the remote FTP path of the folder that the local file goes into
+            ftpPath = FtpGetServerFilePath(parameters, file.DirectoryName);
 
             if (parameters is FtpOperationParameters)
             {
+                opParameters = (FtpOperationParameters)parameters;
+
+                // As for upload, a local file of the remote file's size is taken to be there already.
+                if (opParameters.OverwriteExisting == false && file.Exists && FtpFileGetSize(parameters, ftpPath, file.Name) == file.Length)
+                {
+                    opParameters.OnFileOperationSkipping(new FtpFileOperationEventArgs(file.FullName, operation));
+                    return false;
+                }
+
                 cancelArgs = new FtpFileOperationCancelEventArgs(file.FullName, operation);
 
-                ((FtpOperationParameters)parameters).OnFileOperationStarting(cancelArgs);
+                opParameters.OnFileOperationStarting(cancelArgs);
 
-                // A cancelled download raises no progress event, while a cancelled upload does.
                 if (cancelArgs.Cancel)
+                {
+                    opParameters.OnFileOperationSkipping(new FtpFileOperationEventArgs(file.FullName, operation));
                     return false;
+                }
             }
 
-            downloadRequest = FtpCreateRequest(parameters, ftpPath, file.Name);
-
-            downloadRequest.Method = WebRequestMethods.Ftp.DownloadFile;
-            // The local file's length is set as the request length and the request stream is
-            // written from the local file, so this sends local bytes rather than reading from the
-            // server.
-            downloadRequest.ContentLength = file.Length;
-
-            buffLength = 2048;
-            buff = new byte[buffLength];
-
-            using (destinationFileStream = IOUtility.FileGetStream(file.FullName))
+            try
             {
-                using (requestStream = downloadRequest.GetRequestStream())
-                {
-                    contentLen = destinationFileStream.Read(buff, 0, buffLength);
+                downloadRequest = FtpCreateRequest(parameters, ftpPath, file.Name);
 
-                    while (contentLen > 0)
+                downloadRequest.Method = WebRequestMethods.Ftp.DownloadFile;
+
+                buffLength = 2048;
+                buff = new byte[buffLength];
+
+                // The server's file is read from the response and written to the local file.
+                using (WebResponse response = downloadRequest.GetResponse())
+                {
+                    using (responseStream = response.GetResponseStream())
                     {
-                        requestStream.Write(buff, 0, contentLen);
-                        contentLen = destinationFileStream.Read(buff, 0, buffLength);
+                        using (destinationFileStream = File.Create(file.FullName))
+                        {
+                            contentLen = responseStream.Read(buff, 0, buffLength);
+
+                            while (contentLen > 0)
+                            {
+                                destinationFileStream.Write(buff, 0, contentLen);
+                                contentLen = responseStream.Read(buff, 0, buffLength);
+                            }
+                        }
                     }
                 }
+            }
+            catch (Exception ex)
+            {
+                if (parameters is FtpOperationParameters)
+                    ((FtpOperationParameters)parameters).OnFileOperationError(new FtpFileOperationErrorEventArgs(file.FullName, operation, ex));
+
+                throw new FtpFileOperationException(string.Format("Download of file '{0}' failed", file.FullName), ex);
             }
 
             if (parameters is FtpOperationParameters)
@@ -369,8 +393,9 @@ namespace SyteVia.Common
         /// <param name="downloadedFiles">The list receiving the downloaded files</param>
         private static void FtpDownloadDirectory(FtpOperationParameters parameters, DirectoryInfo localDirectory, List<string> downloadedFiles)
         {
-            FileInfo[] files = null;
-            DirectoryInfo[] subDirectories = null;
+            string ftpPath;
+            string[] names;
+            List<DirectoryInfo> subDirectories = new List<DirectoryInfo>();
 
             if (localDirectory == null)
                 return;
@@ -378,27 +403,45 @@ namespace SyteVia.Common
             if (localDirectory.Exists == false)
                 return;
 
+            // The remote folder that matches this local folder
+            ftpPath = FtpGetServerFilePath(parameters, localDirectory.FullName);
+
             try
             {
-                files = localDirectory.GetFiles();
+                names = FtpGetFileList(parameters, ftpPath);
             }
-            catch { }
-
-            // Filter the files using the specified file extensions
-            if (files != null && files.Length > 0)
+            catch (Exception ex)
             {
-                foreach (FileInfo fileToDownload in files)
-                {
-                    if (!IsExtensionSupported(parameters.FileExtensions, fileToDownload))
-                        continue;
+                parameters.OnFileOperationError(new FtpFileOperationErrorEventArgs(ftpPath, "Download", ex));
+                throw new FtpFileOperationException(string.Format("Listing of '{0}' failed", ftpPath), ex);
+            }
 
-                    // Exceptions from FtpDownloadFile are not caught here, so one failure stops
-                    // the walk.
+            // Filter the files using the specified file extensions; remote folders are kept for
+            // the recursive walk below
+            foreach (string name in names)
+            {
+                // A name that can itself be listed is a folder; listing a file fails.
+                try
+                {
+                    FtpGetFileList(parameters, ftpPath + "/" + name);
+                    subDirectories.Add(new DirectoryInfo(Path.Combine(localDirectory.FullName, name)));
+                    continue;
+                }
+                catch (WebException) { }
+
+                FileInfo fileToDownload = new FileInfo(Path.Combine(localDirectory.FullName, name));
+
+                if (!IsExtensionSupported(parameters.FileExtensions, fileToDownload))
+                    continue;
+
+                try
+                {
                     if (FtpDownloadFile(parameters, fileToDownload))
                     {
                         downloadedFiles.Add(fileToDownload.FullName);
                     }
                 }
+                catch (FtpFileOperationException) { }
             }
 
             // If the FTP parameters specify that the directory is to be processed recursively 
@@ -406,19 +449,9 @@ namespace SyteVia.Common
             if (parameters.Recursive == false)
                 return;
 
-            try
-            {
-                subDirectories = localDirectory.GetDirectories();
-            }
-            catch { }
-
-            if (subDirectories == null)
-            {
-                return;
-            }
-
             foreach (var subDirectory in subDirectories)
             {
+                subDirectory.Create();
                 FtpDownloadDirectory(parameters, subDirectory, downloadedFiles);
             }
         }

@@ -184,9 +184,10 @@ namespace SyteVia.Common
             {
                 ZipEntry zipEntry = unZipper.GetNextEntry();
 
-                // The first entry is added before any check is made.
+                // The first entry is added before any check is made; an empty archive has none.
                 do
                 {
+                    if (zipEntry == null) break;
                     zipEntries.Add(zipEntry);
                 }
                 while ((zipEntry = unZipper.GetNextEntry()) != null && !StopExtraction);
@@ -272,6 +273,9 @@ namespace SyteVia.Common
                         ZipEntry zipEntry = unZipper.GetNextEntry();
                         do
                         {
+                            // An empty archive has no first entry.
+                            if (zipEntry == null) break;
+
                             // This counts every entry read, including skipped and directory
                             // entries, so it can be compared with the ZipFile count as an entry
                             // index.
@@ -367,10 +371,9 @@ namespace SyteVia.Common
                             catch (Exception) { }
                         }
 
-                        // The flag is left set once the run ends, whether it completed or was
-                        // stopped. Code that reads StopExtraction afterwards, including
-                        // GetZipFileEntries, sees true until it is cleared.
-                        StopExtraction = true;
+                        // The flag is cleared once the run ends, whether it completed or was
+                        // stopped, so the same instance can list or extract again.
+                        StopExtraction = false;
 
                         OnExtractionFinished(Path.GetFileName(extractFromFile), null);
                     }
