@@ -151,12 +151,9 @@ namespace SyteVia.Common
 
                 if (clipiedTextWidth + ellipsisWidth <= maxWidth)
                 {
-                    if (clipedTempText.Length >= "...".Length)
-                    {
-                        clipedTempText = clipedTempText.Remove(clipedTempText.Length - "...".Length);
-                        clipedTempText += "...";
-                        ellipsed = true;
-                    }
+                    // The ellipsis width is already reserved, so the dots follow the text that fits.
+                    clipedTempText += "...";
+                    ellipsed = true;
                     return clipedTempText;
                 }
             }

@@ -306,9 +306,8 @@ namespace SyteVia.Common
             // CreateDelegate throws when the handler signature does not fit the event's handler
             // type.
             Delegate del = Delegate.CreateDelegate(sourceEventInfo.EventHandlerType, sinkObject, sinkEventHandlerMethodInfo);
-            // GetAddMethod without arguments returns only a public accessor. An event found
-            // through the NonPublic flag therefore gives null here.
-            MethodInfo addHandler = sourceEventInfo.GetAddMethod();
+            // The non-public accessor is taken too, for events found through the NonPublic flag.
+            MethodInfo addHandler = sourceEventInfo.GetAddMethod(true);
             object[] parameters = new object[] { del };
             addHandler.Invoke(sourceObject, parameters);
 
@@ -330,7 +329,7 @@ namespace SyteVia.Common
 
         public static void DetachEventHandler(Delegate attachedDelegate, object sourceObject, EventInfo sourceEventInfo)
         {
-            MethodInfo removeHandler = sourceEventInfo.GetRemoveMethod();
+            MethodInfo removeHandler = sourceEventInfo.GetRemoveMethod(true);
             object[] parameters = new object[] { attachedDelegate };
             removeHandler.Invoke(sourceObject, parameters);
         }

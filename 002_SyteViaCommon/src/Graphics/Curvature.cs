@@ -589,7 +589,7 @@ namespace SyteVia.Common.Graphics
                     }
                     else if (flipH && flipV)
                     {
-                        curveBottomLeft = new ArcData(r.Left, r.Bottom + c.BottomLeft, c.BottomLeft, c.BottomLeft,
+                        curveBottomLeft = new ArcData(r.Left, r.Bottom + c.BottomLeft, System.Math.Abs(c.BottomLeft), System.Math.Abs(c.BottomLeft),
                            90, 90);
                         bottomLeftStart = new Point(r.Left - c.BottomLeft / 2, r.Bottom);
                         bottomLeftEnd = new Point(r.Left, System.Math.Max(r.Bottom + c.BottomLeft / 2, 0));
