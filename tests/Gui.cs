@@ -51,16 +51,30 @@ namespace SyteVia.Tests
         /// </summary>
         public static void Answer(string title)
         {
-            string id = WaitForWindow(title, 30);
-            Assert.NotNull(id);
-            Run("xdotool", "key --window " + id + " Return");
+            Press(title, "key --window {0} Return");
         }
 
         public static void Click(string title)
         {
+            Press(title, "mousemove --window {0} 5 5 click 1");
+        }
+
+        /// <summary>
+        /// Presses again until the window is gone, since a window can show before it takes input;
+        /// waiting and pressing share 30 s.
+        /// </summary>
+        private static void Press(string title, string command)
+        {
+            DateTime end = DateTime.Now.AddSeconds(30);
             string id = WaitForWindow(title, 30);
             Assert.NotNull(id);
-            Run("xdotool", "mousemove --window " + id + " 5 5 click 1");
+            for (; DateTime.Now < end; Thread.Sleep(500))
+            {
+                Run("xdotool", string.Format(command, id));
+                Thread.Sleep(500);
+                if (Array.IndexOf(Run("xdotool", "search --name \"^" + title + "$\"").Split('\n'), id) < 0) return;
+            }
+            Assert.Fail(title + " is still shown");
         }
 
         /// <summary>

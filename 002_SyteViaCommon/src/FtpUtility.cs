@@ -724,10 +724,9 @@ namespace SyteVia.Common
                 {
                     FtpWebRequest getFileSize = FtpCreateRequest(parameters, directory);
 
-                    // PWD only succeeds if the server accepted the URI's folder, so success is
-                    // taken to mean the folder exists; any error, including a login or network
-                    // error, reads as "does not exist".
-                    getFileSize.Method = WebRequestMethods.Ftp.PrintWorkingDirectory;
+                    // Listing has to enter the URI's folder, so success is taken to mean the folder
+                    // exists; any error, including a login or network error, reads as "does not exist".
+                    getFileSize.Method = WebRequestMethods.Ftp.ListDirectory;
 
                     FtpWebResponse response = (FtpWebResponse)getFileSize.GetResponse();
 

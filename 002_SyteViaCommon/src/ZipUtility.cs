@@ -542,11 +542,11 @@ namespace SyteVia.Common
                         // same group relies on ZipDirectory storing just that top segment.
                         hold = new ZipDirectory(fullEntryName);
                         subDirectories.Add(hold);                            
-
-                        // The first entry for a folder that is only a directory adds no file.
-                        if (string.IsNullOrEmpty(fileName))
-                            continue;
                     }
+
+                    // An entry that is only a directory adds no file.
+                    if (string.IsNullOrEmpty(fileName))
+                        continue;
 
                     // The second argument is the path below the top folder. For "drv/x64/a.inf" it
                     // is "x64/a.inf".

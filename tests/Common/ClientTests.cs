@@ -74,6 +74,7 @@ namespace SyteVia.Tests.Common
             Assert.Equal("proxy.local", loaded.Address);
             Assert.Equal("8080", loaded.Port);
             Assert.True(loaded.IsActive);
+            Assert.True(ClientConfigBase.Load<ProxySettings>(this._Distributor, "Client").IsLoaded);
 
             string distributorName, productName;
             Assert.True(ClientConfigBase.GetDistributorProductNamesFromPath(new DownloadSettings("", ""), loaded.FileFullName, out distributorName, out productName));

@@ -198,6 +198,12 @@ namespace SyteVia.Tests.Common
             Assert.Equal(1, errors);
             Assert.Equal(3, SerializationUtility.FromXML<Plain>(broken).Count);
             Assert.IsType<XmlSchemaValidationException>(Assert.Throws<InvalidOperationException>(() => SerializationUtility.FromXML<Plain>(broken, true)).InnerException);
+
+            Assert.Equal("SerializationBase", SerializationBase.SerializationBaseSchema(new XmlSchemaSet()).Name);
+            Contact contact = NewContact();
+            AssertSameContact(contact, SerializationBase.FromXML<Contact>(contact.ToXML<Contact>(), true));
+            ContactBook book = new ContactBook { { contact.ID, contact } };
+            AssertSameContact(contact, ContactBook.FromXML<ContactBook>(SerializationUtility.ToXML(book), true)[contact.ID]);
         }
 
         [Fact]

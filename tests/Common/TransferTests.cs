@@ -37,13 +37,12 @@ namespace SyteVia.Tests.Common
         }
 
         /// <summary>
-        /// Starts the loopback FTP server on a root folder that holds the remote folders "up" and
-        /// "up/sub" (Mono's FtpWebRequest reads every folder as present, so none is created).
+        /// Starts the loopback FTP server on an empty root folder.
         /// </summary>
         private string StartFtpServer()
         {
             string root = Path.Combine(this._Folder, "server");
-            Directory.CreateDirectory(Path.Combine(root, "up", "sub"));
+            Directory.CreateDirectory(root);
             int port = FreePort();
             string script = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Common", "ftpserver.py");
             this._Server = Process.Start(new ProcessStartInfo("/usr/bin/python3", string.Format("\"{0}\" \"{1}\" {2} tester secret", script, root, port)) { UseShellExecute = false });
@@ -71,6 +70,7 @@ namespace SyteVia.Tests.Common
 
             List<string> events = new List<string>();
             FtpOperationParameters upload = new FtpOperationParameters(server, "tester", "secret", "up", local, "txt, csv", true);
+            Assert.False(FtpUtility.FtpDirectoryExists(upload));
             upload.FtpFileOperationStarting += (s, e) => events.Add("start " + Path.GetFileName(e.File));
             upload.FtpFileOperationComplete += (s, e) => events.Add("done " + Path.GetFileName(e.File));
             upload.FtpFileOperationSkipping += (s, e) => events.Add("skip " + Path.GetFileName(e.File));
@@ -134,9 +134,9 @@ namespace SyteVia.Tests.Common
         public void ZipEntriesFolderTreeAndInstallerStatus()
         {
             ZipUtility zip = new ZipUtility();
-            string archive = this.WriteZip("setup.exe", "docs/", "docs/readme.txt", "docs/more/notes.txt");
+            string archive = this.WriteZip("setup.exe", "docs/", "docs/readme.txt", "docs/more/", "docs/more/notes.txt");
 
-            Assert.Equal(new[] { "setup.exe", "docs/", "docs/readme.txt", "docs/more/notes.txt" }, zip.GetZipFileEntries(archive).Select(e => e.Name).ToArray());
+            Assert.Equal(new[] { "setup.exe", "docs/", "docs/readme.txt", "docs/more/", "docs/more/notes.txt" }, zip.GetZipFileEntries(archive).Select(e => e.Name).ToArray());
             Assert.Empty(zip.GetZipFileEntries(this.WriteZip()));
 
             ArrayList names = new ArrayList();

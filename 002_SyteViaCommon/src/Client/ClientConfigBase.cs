@@ -181,8 +181,9 @@ namespace SyteVia.Common.Client
                             if (!string.IsNullOrEmpty(productName) && string.IsNullOrEmpty(config.ProductName))
                                 config.ProductName = productName;
                         }
-                        config.IsLoaded = true;
                     }
+                    if (config != null)
+                        config.IsLoaded = true;
                 }
             }
             return config;

@@ -500,10 +500,24 @@ namespace SyteVia.Common.Serialization
 		#region Schemas
 
 		/// <summary>
-		/// Adds the schema of the type's XML form to xs and returns the name of its element.
+		/// Adds the schema of the type's XML form to xs and returns the name of its element. A type
+		/// that writes its own XML gets an element with its root name, open to any content; its
+		/// instance GetSchema is not called.
 		/// </summary>
 		public static XmlQualifiedName GetSchema(Type type, string ns, XmlSchemaSet xs)
 		{
+			if (typeof(IXmlSerializable).IsAssignableFrom(type))
+			{
+				XmlRootAttribute root = (XmlRootAttribute)Attribute.GetCustomAttribute(type, typeof(XmlRootAttribute));
+				XmlSchemaElement element = new XmlSchemaElement();
+				element.Name = (root == null || string.IsNullOrEmpty(root.ElementName)) ? type.Name : root.ElementName;
+				XmlSchema ownSchema = new XmlSchema();
+				ownSchema.TargetNamespace = string.IsNullOrEmpty(ns) ? null : ns;
+				ownSchema.Items.Add(element);
+				xs.Add(ownSchema);
+				return new XmlQualifiedName(element.Name, ns);
+			}
+
 			XmlSchemas schemas = new XmlSchemas();
 			XmlTypeMapping mapping = new XmlReflectionImporter(ns).ImportTypeMapping(type);
 			new XmlSchemaExporter(schemas).ExportTypeMapping(mapping);
