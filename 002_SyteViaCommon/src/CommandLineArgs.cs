@@ -27,7 +27,8 @@ namespace SyteVia.Common
                 string parameter = null;
                 foreach (string txt in args)
                 {
-                    string[] parts = spliter.Split(txt, 3);
+                    // The value of a pending switch is kept whole, so "C:\file" stays one piece.
+                    string[] parts = (parameter != null && !txt.StartsWith("-") && !txt.StartsWith("/")) ? new string[] { txt } : spliter.Split(txt, 3);
                     switch (parts.Length)
                     {
                         // A bare word is the value of the pending switch; with no pending switch
@@ -89,13 +90,13 @@ namespace SyteVia.Common
 
         /// <summary>
         /// StringDictionary keys ignore case. A missing switch returns null, and so does any lookup
-        /// when args was null, because no dictionary was made.
+        /// when args was null, since no dictionary was made.
         /// </summary>
         public string this[string Param]
         {
             get
             {
-                return (_Parameters[Param]);
+                return (_Parameters == null ? null : _Parameters[Param]);
             }
         }
     }

@@ -53,7 +53,7 @@ namespace SyteVia.Common
                 // depth as the exception's header lines.
                 if (ex.Data != null && ex.Data.Count > 0)
                 {
-                    foreach (string dataKey in ex.Data.Keys)
+                    foreach (object dataKey in ex.Data.Keys)
                     {
                         string dataValue;
                         try
@@ -223,7 +223,7 @@ namespace SyteVia.Common
                 return;
             if (sourceException.Data.Count == 0)
                 return;
-            foreach (string key in sourceException.Data.Keys)
+            foreach (object key in sourceException.Data.Keys)
             {
                 // Each key goes through SetExceptionData, so existing keys on the target are
                 // replaced instead of causing a duplicate-key error.

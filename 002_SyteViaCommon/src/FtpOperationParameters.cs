@@ -199,53 +199,61 @@ public class FtpOperationParameters : FtpConnectionParameters
 
     /// <summary>
     /// Exceptions thrown by subscribers are swallowed so that a faulty handler cannot break the
-    /// transfer. A throwing handler also stops the handlers after it in the invocation list from
-    /// running, and anything it set on e before throwing still counts.
+    /// transfer. Each handler is called on its own, so one that throws does not keep the handlers
+    /// after it from running, and anything it set on e before throwing still counts.
     /// </summary>
     internal void OnFileOperationStarting(FtpFileOperationCancelEventArgs e)
     {
         // The field is read once for the null test and again for the call. Another thread removing
-        // the last handler in between would make the call throw a NullReferenceException, and the
-        // empty catch swallows that too.
+        // the last handler in between would make the call throw a NullReferenceException.
         if (_fileOperationStarting != null)
         {
-            try 
-            { 
-                _fileOperationStarting(this, e); 
+            foreach (FtpFileOperationCancelEventHandler handler in _fileOperationStarting.GetInvocationList())
+            {
+                try 
+                { 
+                    handler(this, e); 
+                }
+                catch{}
             }
-            catch{}
         }
     }
 
     /// <summary>
-    /// Like the starting event, a handler that throws is ignored and the handlers after it are not
-    /// called.
+    /// Like the starting event, a handler that throws is ignored and the handlers after it are
+    /// still called.
     /// </summary>
     internal void OnFileOperationComplete(FtpFileOperationEventArgs e)
     {
         if (_fileOperationComplete != null)
         {
-            try
+            foreach (FtpFileOperationEventHandler handler in _fileOperationComplete.GetInvocationList())
             {
-                _fileOperationComplete(this, e);
+                try
+                {
+                    handler(this, e);
+                }
+                catch{}
             }
-            catch{}
         }
     }
 
     /// <summary>
-    /// Like the starting event, a handler that throws is ignored and the handlers after it are not
-    /// called.
+    /// Like the starting event, a handler that throws is ignored and the handlers after it are
+    /// still called.
     /// </summary>
     internal void OnFileOperationSkipping(FtpFileOperationEventArgs e)
     {
         if (_fileOperationSkipping != null)
         {
-            try
+            foreach (FtpFileOperationEventHandler handler in _fileOperationSkipping.GetInvocationList())
             {
-                _fileOperationSkipping(this, e);
+                try
+                {
+                    handler(this, e);
+                }
+                catch{}
             }
-            catch{}
         }
     }
 
@@ -257,11 +265,14 @@ public class FtpOperationParameters : FtpConnectionParameters
     {
         if (_fileOperationError != null)
         {
-            try
+            foreach (FtpFileOperationErrorEventHandler handler in _fileOperationError.GetInvocationList())
             {
-                _fileOperationError(this, e);
+                try
+                {
+                    handler(this, e);
+                }
+                catch {}
             }
-            catch {}
         }
     }
     #endregion

@@ -93,10 +93,15 @@ namespace SyteVia.Common
             // Get the remote FTP path
             ftpPath = FtpGetServerFilePath(parameters, file.FullName);
 
-            // Makes sure the remote folder exists before the size probe and upload; a false return
-            // skips the file without raising any event.
+            // Makes sure the remote folder exists before the size probe and upload; a folder that
+            // can't be made is reported as the file's error.
             if (!FtpCreateDirectory(parameters, ftpPath))
-                return false;
+            {
+                exception = new FtpFileOperationException(string.Format("Creation of folder '{0}' failed", ftpPath));
+                if (parameters is FtpOperationParameters)
+                    ((FtpOperationParameters)parameters).OnFileOperationError(new FtpFileOperationErrorEventArgs(file.FullName, operation, exception));
+                throw exception;
+            }
 
             if (parameters is FtpOperationParameters)
             {
@@ -606,7 +611,7 @@ namespace SyteVia.Common
 
             // Because any failure in FtpDirectoryExists reads as "missing", a MakeDirectory
             // attempt can follow on an existing folder; its failure is swallowed and returns
-            // false, which makes FtpUploadFile skip the file.
+            // false, which FtpUploadFile reports as the file's error.
             if (FtpDirectoryExists(parameters, directory) == false)
             {
                 // Create the directory
@@ -784,7 +789,7 @@ namespace SyteVia.Common
             if (IOUtility.PathIsFile(opParameters.LocalPath))
                 baseDirectory = new FileInfo(opParameters.LocalPath).DirectoryName;
             else if (IOUtility.PathIsDirectory(opParameters.LocalPath))
-                baseDirectory = opParameters.LocalPath;
+                baseDirectory = new DirectoryInfo(opParameters.LocalPath).FullName.TrimEnd(Path.DirectorySeparatorChar);
 
             if (string.IsNullOrEmpty(baseDirectory))
                 return serverFilePath;
@@ -793,6 +798,7 @@ namespace SyteVia.Common
             // path; the file name is added later by FtpCreateRequest.
             if (IOUtility.PathIsFile(absoluteFilePath))
                 absoluteFilePath = new FileInfo(absoluteFilePath).DirectoryName;
+            absoluteFilePath = absoluteFilePath.TrimEnd(Path.DirectorySeparatorChar);
 
             // The comparison ignores case because Windows paths are case-insensitive; a file
             // directly in the base folder maps to ServerPath itself.

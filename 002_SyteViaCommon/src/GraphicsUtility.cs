@@ -16,16 +16,15 @@ namespace SyteVia.Common
 
         public static void DrawGradient(System.Drawing.Graphics g, Color color1, Color color2, int x, int y, int width, int height, LinearGradientMode mode)
         {
-            var fillBrush = new LinearGradientBrush(new RectangleF(x, y, width, height), color1, color2, mode);
-            g.FillRectangle(fillBrush, new RectangleF(x, y, width, height));
+            using (var fillBrush = new LinearGradientBrush(new RectangleF(x, y, width, height), color1, color2, mode))
+                g.FillRectangle(fillBrush, new RectangleF(x, y, width, height));
         }
 
         public static void DrawGradientString(System.Drawing.Graphics g, string text, Font f, Color color1, Color color2, LinearGradientMode mode)
         {
             var rect = MeasureStringBoundsF(g, text, f);
-            var fillBrush = new LinearGradientBrush(rect, color1, color2, mode);
-
-            g.DrawString(text, f, fillBrush, 0.0f, 0.0f);
+            using (var fillBrush = new LinearGradientBrush(rect, color1, color2, mode))
+                g.DrawString(text, f, fillBrush, 0.0f, 0.0f);
         }
 
         public static Size MeasureStringSize(System.Drawing.Graphics g, String text, Font font)
@@ -202,7 +201,7 @@ namespace SyteVia.Common
                 g.DrawImageUnscaled(image, new Point(0, 0));
             }
 
-            newImage.MakeTransparent(((Bitmap) image).GetPixel(0,0));
+            newImage.MakeTransparent(newImage.GetPixel(0,0));
 
             return newImage;
         }

@@ -374,12 +374,13 @@ namespace SyteVia.Common
         /// <returns>A value of <see cref="OperatingSystems" /> representing this operating system.</returns>
         public static OperatingSystems GetOperatingSystemEnum()
         {
-            // Unlike GetOperatingSystemInfo() and GetFriendlyOSName(), no product type is passed,
-            // so matching on the local machine runs with a null product type.
+            // Same inputs as GetOperatingSystemInfo() and GetFriendlyOSName(), so all three
+            // describe the local machine with the same product type and bitness.
             return GetOperatingSystemEnum(
                 Environment.OSVersion.Platform.ToString(),
                 Environment.OSVersion.Version.Major,
                 Environment.OSVersion.Version.Minor,
+                OSHelper.ProductType,
                 OSHelper.Is64BitOperatingSystem
             );
         }

@@ -159,7 +159,9 @@ namespace SyteVia.Common
                 {
                     if (operatingSystemInfoDictionary == null)
                     {
-                        operatingSystemInfoDictionary = new Dictionary<OperatingSystems, OperatingSystemInfo>();
+                        // Filled in a local copy and published once complete, so a caller past the
+                        // unlocked check above never sees a half-filled dictionary.
+                        Dictionary<OperatingSystems, OperatingSystemInfo> filling = new Dictionary<OperatingSystems, OperatingSystemInfo>();
                         OperatingSystems[] enums = GetOperatingSystemEnums();
                         for (int i = 0; i < enums.Length; i++)
                         {
@@ -189,11 +191,12 @@ namespace SyteVia.Common
 
                             // The main dictionary holds every entry; supportedOnly filters a copy
                             // below.
-                            if (!operatingSystemInfoDictionary.ContainsKey(os))
-                                operatingSystemInfoDictionary.Add(os, osInfo);
+                            if (!filling.ContainsKey(os))
+                                filling.Add(os, osInfo);
                             else
-                                operatingSystemInfoDictionary[os] = osInfo;
+                                filling[os] = osInfo;
                         }
+                        operatingSystemInfoDictionary = filling;
                     }
                 }
             }

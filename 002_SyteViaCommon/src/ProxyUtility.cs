@@ -75,11 +75,17 @@ namespace SyteVia.Common
 
             httpWebReq.Proxy = myWebProxy;
 
-            // The response is only opened and disposed; any failure such as a timeout, refused
-            // connection or 407 from the proxy throws out of this method, so the method never
-            // returns false.
-            using (HttpWebResponse httpWebRes = httpWebReq.GetResponse() as HttpWebResponse)
+            // The response is only opened and disposed; a failure such as a timeout, refused
+            // connection or 407 from the proxy returns false.
+            try
             {
+                using (HttpWebResponse httpWebRes = httpWebReq.GetResponse() as HttpWebResponse)
+                {
+                }
+            }
+            catch (WebException)
+            {
+                return false;
             }
 
             // Runs only after the test request returned without throwing, so every later web
@@ -115,7 +121,7 @@ namespace SyteVia.Common
         /// <returns></returns>
         public static bool SetDefaultProxy(string distributorURL, IWebProxy iProxy)
         {
-            WebProxy myWebProxy;
+            IWebProxy myWebProxy;
 
             HttpWebRequest httpWebReq;
 
@@ -125,9 +131,9 @@ namespace SyteVia.Common
             {
                 distributorURL = "http://www.driver-support.example";
             }
-            // A WebProxy built without an address sends requests directly, so this tests and sets
-            // direct access, and the iProxy argument plays no part.
-            myWebProxy = new WebProxy();
+            // The given proxy is tested and set; without one, a WebProxy built without an address
+            // sends requests directly, so direct access is tested and set.
+            myWebProxy = iProxy ?? new WebProxy();
 
             httpWebReq = (HttpWebRequest)WebRequest.Create(
                 distributorURL);
@@ -138,9 +144,16 @@ namespace SyteVia.Common
 
             httpWebReq.Proxy = myWebProxy;
 
-            // As in SetProxy, a failed request throws before the default proxy is replaced.
-            using (HttpWebResponse httpWebRes = httpWebReq.GetResponse() as HttpWebResponse)
+            // As in SetProxy, a failed request returns false before the default proxy is replaced.
+            try
             {
+                using (HttpWebResponse httpWebRes = httpWebReq.GetResponse() as HttpWebResponse)
+                {
+                }
+            }
+            catch (WebException)
+            {
+                return false;
             }
 
             WebRequest.DefaultWebProxy = myWebProxy;

@@ -126,15 +126,14 @@ namespace SyteVia.Common
         }
 
         /// <summary>
-        /// Matches against EnumValue, not BitFlag, so the enum values themselves must be bit flags
-        /// for this to work.
+        /// Returns the enum of every type whose BitFlag shares any bit with bitFlags.
         /// </summary>
         public static QuestionTypes[] GetQuestionTypeEnumsFromBitFlags(long bitFlags)
         {
             List<QuestionTypes> questionTypes = new List<QuestionTypes>();
             foreach (QuestionTypeInfo info in GetQuestionTypeValues())
             {
-                if ((info.EnumValue & bitFlags) != 0)
+                if ((info.BitFlag & bitFlags) != 0)
                 {
                     questionTypes.Add(info.QuestionTypeEnum);
                 }

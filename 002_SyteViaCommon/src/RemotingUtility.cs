@@ -25,7 +25,7 @@ namespace SyteVia.Common
         {
             var serverProvider = new BinaryServerFormatterSinkProvider();
             var clientProvider = new BinaryClientFormatterSinkProvider();
-            serverProvider.TypeFilterLevel = TypeFilterLevel.Full;
+            serverProvider.TypeFilterLevel = TypeFilterLevel.Low;
 
             var properties = new Hashtable();
             properties["name"] = name;

@@ -1465,9 +1465,12 @@ namespace SyteVia.Common
       {
           try
           {
-              // Enum.ToObject accepts any integer value without checking it against the defined
-              // members. For example, 99 becomes (T)99, not the default. Strings, null and
-              // non-integer types throw here and give the default.
+              // Text is parsed by member name, ignoring case. Enum.ToObject accepts any integer
+              // value without checking it against the defined members. For example, 99 becomes
+              // (T)99, not the default. Unknown names, null and non-integer types throw here and
+              // give the default.
+              if (value is string)
+                  return (T)System.Enum.Parse(typeof(T), (string)value, true);
               return (T)System.Enum.ToObject(typeof(T), value);
           }
           catch
@@ -1570,9 +1573,11 @@ namespace SyteVia.Common
       {
           try
           {
-              // This has the same rules as the generic version. Integers become the enumeration
-              // value without a membership check, and anything else gives the default. The
-              // argument order here is value, default, type.
+              // This has the same rules as the generic version. Text is parsed by name, integers
+              // become the enumeration value without a membership check, and anything else gives
+              // the default. The argument order here is value, default, type.
+              if (value is string)
+                  return System.Enum.Parse(enumType, (string)value, true);
               return System.Enum.ToObject(enumType, value);
           }
           catch (Exception ex)
@@ -1903,9 +1908,8 @@ namespace SyteVia.Common
           if (typeof(T) == typeof(Type))
               return (T)(object)Type(value, (Type)(object)defaultValue);
 
-          // This resolves to Enum<T>(object, T), which has no struct constraint. The
-          // defined-member rules of System.Enum.ToObject apply, and string input gives the default
-          // instead of being parsed by name.
+          // This resolves to Enum<T>(object, T), which has no struct constraint. String input is
+          // parsed by name; other input follows the rules of System.Enum.ToObject.
           if (typeof(T).IsEnum)
               return Enum<T>(value, (T)defaultValue);
 

@@ -632,9 +632,9 @@ namespace SyteVia.Common
         /// <returns></returns>
         public static string[] ConvertByteArrayToStringArray(byte[] buffer, int length)
         {
-            // Same layout as ByteArrayToStringArray, but length 0 is not guarded here, so
-            // GetString throws on a count of -1 instead of returning null.
-            string data = Encoding.UTF8.GetString(buffer, 0, length - 1);
+            // Same layout as ByteArrayToStringArray; ByteArrayToString gives an empty string for
+            // length 0, so no data returns null below.
+            string data = ByteArrayToString(buffer, length);
 
             // Check it has at least a data element or not, if not 
             // it means it doesn't have any device drivers yet

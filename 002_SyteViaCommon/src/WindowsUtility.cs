@@ -269,11 +269,11 @@ namespace SyteVia.Common
 			if (softwareItem == null)
 			{
 				List<SoftwareItem> installedSoftware = GetInstalledSoftware();
-				if (installedSoftware != null && installedSoftware.Count > 0)
+				if (installedSoftware != null && installedSoftware.Count > 0 && fileVersionInfo.FileDescription != null)
 				{
 					// The first installed item whose description contains the file description
 					// wins, compared case-insensitively; an empty file description matches every
-					// item.
+					// item, and a file without one is looked up in none.
 					criteria = item => item.Description.ToUpper().Contains(fileVersionInfo.FileDescription.ToUpper().Trim());
 					softwareItem = installedSoftware.Find(criteria);
 				}
@@ -337,6 +337,7 @@ namespace SyteVia.Common
 						}
 					}
 				}
+				parentKey64bit.Close();
 			}
 
 			string[] subKeyNames = parentKey.GetSubKeyNames();
@@ -355,6 +356,7 @@ namespace SyteVia.Common
 					}
 				}
 			}
+			parentKey.Close();
 			// Sorting uses SoftwareItem.CompareTo, i.e. by display name.
 			softwareItemList.Sort();
 			return softwareItemList;

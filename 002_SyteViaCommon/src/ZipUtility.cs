@@ -259,6 +259,8 @@ namespace SyteVia.Common
         private void ExtractInnerZipFilesRecursivly(string extractFromFile, string extractToFolder)
         {
             FileStream outputStream = null;
+            // A folder that was there before the run is not deleted on a stop.
+            bool folderExisted = Directory.Exists(extractToFolder);
                 
             try
             {
@@ -324,9 +326,6 @@ namespace SyteVia.Common
                                     outputStream.Write(data, 0, size);
                                     totalProgress = totalProgress + size;
                                     TimeSpan ts = sw.Elapsed;
-                                    
-                                    if (ts.Seconds > 5)                                
-                                        _stopExtraction = false;
 
                                     // Raiese a progress changed event.                     
                                     ProgressEventArgs args = new ProgressEventArgs(extractedFile, totalProgress, zipEntry.Size, (int)originalZipFile.Count, fileCheck);
@@ -358,11 +357,11 @@ namespace SyteVia.Common
                         }
                         while ((zipEntry = unZipper.GetNextEntry()) != null && !StopExtraction);
                         
-                        // After a user stop the whole target folder is deleted recursively. This
-                        // also removes anything that was in it before this extraction began.
+                        // After a user stop the target folder is deleted recursively when this
+                        // extraction created it, so anything that was there before is kept.
                         // Errors while deleting are ignored, so the finished event is still
                         // raised.
-                        if (StopExtraction)
+                        if (StopExtraction && !folderExisted)
                         {
                             try
                             {

@@ -68,7 +68,7 @@ namespace SyteVia.Tests.ClientUpdater
             using (Process sleeper = Gui.StartNamedSleep(this._Folder, "acmetray", 60))
             {
                 Thread.Sleep(500);
-                string[] names = { "acmetray.exe", "absent.exe" };
+                string[] names = { "acmetray.exe", "absent.exe", "absent" };
 
                 Assert.Equal(new[] { sleeper.Id }, Common.GetRunningProcessIds(names, true));
                 Assert.Equal(new[] { "acmetray.exe" }, Common.GetRunningFileNames(names, true));

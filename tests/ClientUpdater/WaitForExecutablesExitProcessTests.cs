@@ -228,6 +228,19 @@ namespace SyteVia.Tests.ClientUpdater
         }
 
         [Fact]
+        public void UnreadableLaunchFileIsReportedAndNoSuccessShown()
+        {
+            File.WriteAllText(this.LaunchFile, "not a launch file");
+
+            using (Process p = this.StartProgram(this.LaunchFile, "app1", "False"))
+            {
+                Gui.Answer("InvalidOperationException");
+                Assert.True(p.WaitForExit(20000));
+                Assert.Equal(4, p.ExitCode);
+            }
+        }
+
+        [Fact]
         public void WithoutProgramsToStartTheRestartMessageShows()
         {
             this.WriteLaunchFile("", null, null, null);

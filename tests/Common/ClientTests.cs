@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.IO;
 using System.Text;
+using System.Threading;
 using Microsoft.Win32;
 using SyteVia.Common;
 using SyteVia.Common.Client;
@@ -36,14 +37,39 @@ namespace SyteVia.Tests.Common
 
     public class TestAppSettings : ClientAppSettingsBase
     {
+        public static int Upgrades;
+
         public TestAppSettings(string distributorName, string productName)
             : base(distributorName, productName)
         {
         }
 
+        public override void Upgrade()
+        {
+            Upgrades++;
+            base.Upgrade();
+        }
+
         protected override Version CurrentSchemaVersion
         {
             get { return new Version(2, 0, 0, 0); }
+        }
+    }
+
+    public class LoadingSettings : ClientConfigBase
+    {
+        public LoadingSettings()
+        {
+        }
+
+        public LoadingSettings(string distributorName, string productName)
+            : base(distributorName, productName, "loading.dat", true)
+        {
+        }
+
+        protected override string GetConfigFileDirectory()
+        {
+            return UserAppDataPath;
         }
     }
 
@@ -101,6 +127,27 @@ namespace SyteVia.Tests.Common
         }
 
         [Fact]
+        public void LoadAndALoadingConstructorTakeTheLocksInOneOrder()
+        {
+            LoadingSettings saved = new LoadingSettings(this._Distributor, "Client");
+            saved.Save();
+            object pathLock = IOUtility.GetPathSyncLock(saved.FileFullName);
+
+            Thread constructing = new Thread(() => new LoadingSettings(this._Distributor, "Client")) { IsBackground = true };
+            Thread loading = new Thread(() =>
+            {
+                lock (pathLock)
+                {
+                    constructing.Start();
+                    Thread.Sleep(500);
+                    ClientConfigBase.Load<LoadingSettings>(saved.FileFullName);
+                }
+            }) { IsBackground = true };
+            loading.Start();
+            Assert.True(loading.Join(10000) && constructing.Join(10000));
+        }
+
+        [Fact]
         public void UnreadableSettingsFileIsDeletedAndTheErrorRaised()
         {
             string path = ClientConfigBase.GetConfigFilePath<DownloadSettings>(this._Distributor, "Client");
@@ -147,16 +194,27 @@ namespace SyteVia.Tests.Common
         private static void AppSettingsInOwnDomain()
         {
             string distributor = "Acme" + Guid.NewGuid().ToString("N").Substring(0, 8);
-            new ProxySettings(distributor, "Client", "proxy.local", "3128", "", "", true).Save();
+            string product = "Client" + distributor;
+            new ProxySettings(distributor, product, "proxy.local", "3128", "", "", true).Save();
 
-            TestAppSettings settings = ClientAppSettingsBase.CreateInstance<TestAppSettings>(distributor, "Client");
+            // Settings that earlier runs saved go back to their defaults first.
+            ClientAppSettingsBase.CreateInstance<TestAppSettings>(distributor, product).Reset();
+            TestAppSettings.Upgrades = 0;
+
+            TestAppSettings settings = ClientAppSettingsBase.CreateInstance<TestAppSettings>(distributor, product);
             Assert.Equal(new Version(2, 0, 0, 0), settings.SavedSchemaVersion);
             Assert.True(settings.FirstRun);
             Assert.Equal("proxy.local", settings.ProxySettings.Address);
 
+            settings.FirstRun = false;
             settings.DownloadSettings.SimultaneousDownloads = 6;
             settings.Save();
-            Assert.Equal(6, DownloadSettings.Load(distributor, "Client").SimultaneousDownloads);
+            Assert.Equal(6, DownloadSettings.Load(distributor, product).SimultaneousDownloads);
+
+            // The next start reads the saved flag and schema version, so it does not upgrade again.
+            TestAppSettings again = ClientAppSettingsBase.CreateInstance<TestAppSettings>(distributor, product);
+            Assert.False(again.FirstRun);
+            Assert.Equal(1, TestAppSettings.Upgrades);
         }
 
         [Fact]

@@ -230,6 +230,10 @@ namespace SyteVia.Tests.Common
             Assert.Equal("Acme Test Suite", info["FileDescription"]);
             Assert.Equal(suite.Key, info["ProductCode"]);
             Assert.Equal("", info["Provider"]);
+
+            string plain = Path.Combine(Path.GetTempPath(), key + ".txt");
+            File.WriteAllText(plain, "no version resource");
+            Assert.Equal("", WindowsUtility.GetFileInstallInfo(plain)["ProductCode"]);
         }
 
         [Fact]

@@ -1,3 +1,5 @@
+extern alias Updater;
+
 using System;
 using System.ComponentModel;
 using System.Drawing;
@@ -21,6 +23,7 @@ namespace SyteVia.Tests.Common
             contact.GUID = Guid.NewGuid();
             contact.InsertedBy = "admin";
             contact.InsertedDate = new DateTime(2020, 5, 6, 7, 8, 9, DateTimeKind.Utc);
+            contact.IsMarkedDeleted = true;
             return contact;
         }
 
@@ -31,6 +34,7 @@ namespace SyteVia.Tests.Common
             Assert.Equal(expected.Email, actual.Email);
             Assert.Equal(expected.InsertedBy, actual.InsertedBy);
             Assert.Equal(expected.InsertedDate, actual.InsertedDate);
+            Assert.Equal(expected.IsMarkedDeleted, actual.IsMarkedDeleted);
             Assert.Null(actual.UpdatedDate);
         }
 
@@ -144,13 +148,27 @@ namespace SyteVia.Tests.Common
             Assert.Same(XmlSerializerCache.Create(typeof(Plain)), XmlSerializerCache.Create(typeof(Plain)));
             Assert.NotSame(XmlSerializerCache.Create(typeof(Plain)), XmlSerializerCache.Create(typeof(Plain), new XmlRootAttribute("other")));
             Assert.NotSame(XmlSerializerCache.Create(typeof(Plain)), XmlSerializerCache.Create(typeof(Plain), new[] { typeof(Contact) }));
+            Assert.NotSame(XmlSerializerCache.Create(typeof(Plain), new XmlRootAttribute("other")), XmlSerializerCache.Create(typeof(Plain), new XmlRootAttribute("other") { Namespace = "urn:other" }));
+            Assert.NotSame(Updater::SyteVia.Common.Serialization.XmlSerializerCache.Create(typeof(Plain), new XmlRootAttribute("other")), Updater::SyteVia.Common.Serialization.XmlSerializerCache.Create(typeof(Plain), new XmlRootAttribute("other") { Namespace = "urn:other" }));
 
             StringWriter text = new StringWriter();
             using (SafeXmlTextWriter writer = new SafeXmlTextWriter(text))
             {
+                writer.WriteStartElement("r");
+                writer.WriteString(null);
                 writer.WriteElementString("v", "ok\uD800!");
+                writer.WriteEndElement();
             }
             Assert.Equal("ok!", XElementValue(text.ToString()));
+
+            text = new StringWriter();
+            using (Updater::SyteVia.Common.Serialization.SafeXmlTextWriter writer = new Updater::SyteVia.Common.Serialization.SafeXmlTextWriter(text))
+            {
+                writer.WriteStartElement("v");
+                writer.WriteString(null);
+                writer.WriteEndElement();
+            }
+            Assert.Equal("", XElementValue(text.ToString()));
         }
 
         private static string XElementValue(string xml)
@@ -165,6 +183,7 @@ namespace SyteVia.Tests.Common
         {
             Contact contact = NewContact();
             TypeConverter converter = TypeDescriptor.GetConverter(typeof(Contact));
+            Assert.False(converter.CanConvertTo(typeof(Contact)));
             string text = converter.ConvertToString(contact);
             AssertSameContact(contact, (Contact)converter.ConvertFromString(text));
 

@@ -67,22 +67,32 @@ namespace SyteVia.Tests.Common
             File.WriteAllText(Path.Combine(local, "b.csv"), "1,2,3");
             File.WriteAllText(Path.Combine(local, "c.log"), "not sent");
             File.WriteAllText(Path.Combine(local, "sub", "d.txt"), "delta");
+            Directory.CreateDirectory(Path.Combine(local, "bare", "deep"));
+            File.WriteAllText(Path.Combine(local, "bare", "deep", "e.txt"), "its remote parent is missing");
 
             List<string> events = new List<string>();
-            FtpOperationParameters upload = new FtpOperationParameters(server, "tester", "secret", "up", local, "txt, csv", true);
+            FtpOperationParameters upload = new FtpOperationParameters(server, "tester", "secret", "up", local + Path.DirectorySeparatorChar, "txt, csv", true);
             Assert.False(FtpUtility.FtpDirectoryExists(upload));
             upload.FtpFileOperationStarting += (s, e) => events.Add("start " + Path.GetFileName(e.File));
             upload.FtpFileOperationComplete += (s, e) => events.Add("done " + Path.GetFileName(e.File));
             upload.FtpFileOperationSkipping += (s, e) => events.Add("skip " + Path.GetFileName(e.File));
+            upload.FtpFileOperationError += (s, e) => events.Add("error " + Path.GetFileName(e.File));
 
             Assert.Equal(3, FtpUtility.FtpUploadFiles(upload).Length);
             Assert.Contains("done d.txt", events);
+            Assert.Contains("error e.txt", events);
             Assert.Equal("delta", File.ReadAllText(Path.Combine(this._Folder, "server", "up", "sub", "d.txt")));
             Assert.False(File.Exists(Path.Combine(this._Folder, "server", "up", "c.log")));
 
             events.Clear();
             Assert.Empty(FtpUtility.FtpUploadFiles(upload));
             Assert.Equal(3, events.Count(e => e.StartsWith("skip")));
+
+            // A handler that throws keeps neither the handlers after it from running nor their cancel.
+            FtpOperationParameters cancelled = new FtpOperationParameters(server, "tester", "secret", "up", Path.Combine(local, "a.txt"), "", false, true);
+            cancelled.FtpFileOperationStarting += (s, e) => { throw new InvalidOperationException(); };
+            cancelled.FtpFileOperationStarting += (s, e) => e.Cancel = true;
+            Assert.Null(FtpUtility.FtpUploadFiles(cancelled));
 
             FtpConnectionParameters connection = new FtpConnectionParameters(server, "tester", "secret", "up");
             Assert.Equal(new[] { "a.txt", "b.csv", "sub" }, FtpUtility.FtpGetFileList(connection).OrderBy(n => n).ToArray());
@@ -190,6 +200,17 @@ namespace SyteVia.Tests.Common
             Assert.EndsWith("docs/readme.txt", File.ReadAllText(Path.Combine(target, "docs", "readme.txt")));
             Assert.Equal(3, zip.GetZipFileEntries(archive).Count);
 
+            // A stop asked for while a file takes over five seconds ends the run after that file,
+            // and a folder that was there before keeps its files.
+            File.WriteAllText(Path.Combine(this._Folder, "keep.txt"), "mine");
+            ZipUtility slow = new ZipUtility();
+            bool asked = false;
+            slow.progressChanged += (s, e) => { if (!asked) { asked = true; slow.StopExtraction = true; Thread.Sleep(6000); } };
+            finishedFiles.Clear();
+            Extract(slow, archive, this._Folder, progress, finishedFiles);
+            Assert.Empty(finishedFiles);
+            Assert.True(File.Exists(Path.Combine(this._Folder, "keep.txt")));
+
             Assert.Null(Extract(new ZipUtility(), this.WriteZip(), Path.Combine(this._Folder, "empty"), progress, finishedFiles).Exception);
             Assert.IsType<FileNotFoundException>(Extract(new ZipUtility(), Path.Combine(this._Folder, "none.zip"), target, progress, finishedFiles).Exception);
         }
@@ -242,7 +263,13 @@ namespace SyteVia.Tests.Common
                 Assert.Equal("GET /direct HTTP/1.1", requests[1]);
                 Assert.Null(((WebProxy)WebRequest.DefaultWebProxy).Address);
 
-                Assert.ThrowsAny<WebException>(() => ProxyUtility.SetProxy("Acme", "Client", "http://127.0.0.1", FreePort().ToString(), "", ""));
+                WebProxy given = new WebProxy(string.Format("http://127.0.0.1:{0}", port));
+                Assert.True(ProxyUtility.SetDefaultProxy("http://www.driver-support.example/given", given));
+                Assert.Equal("GET http://www.driver-support.example/given HTTP/1.1", requests[2]);
+                Assert.Same(given, WebRequest.DefaultWebProxy);
+
+                Assert.False(ProxyUtility.SetProxy("Acme", "Client", "http://127.0.0.1", FreePort().ToString(), "", ""));
+                Assert.False(ProxyUtility.SetDefaultProxy(string.Format("http://127.0.0.1:{0}/", FreePort()), null));
             }
             finally
             {

@@ -53,6 +53,7 @@ namespace SyteVia.Tests.Common
             Assert.True(new Contact("x", null) { GUID = guid } == new Contact("y", null) { GUID = guid });
             Assert.False(new Contact("x", null) { GUID = guid } == new Contact("x", null) { GUID = Guid.NewGuid() });
             Assert.True(new Contact("x", null) { GUID = Guid.Empty } == new Contact("X", null) { GUID = guid });
+            Assert.True(new HashSet<Contact> { new Contact("A-1", null), new Contact("y", null) { GUID = guid } }.SetEquals(new[] { new Contact("a-1", null), new Contact("z", null) { GUID = guid } }));
             Assert.False(new Contact("x", null).Equals("x"));
             Assert.Throws<ArgumentException>(() => IdentifiableBaseEquals(new Contact("x", null), "x"));
 
@@ -87,6 +88,10 @@ namespace SyteVia.Tests.Common
             Assert.True(PersonName.Parse("Ann Lee") < PersonName.Parse("Bob Lee"));
             Assert.True(PersonName.Compare(PersonName.Parse("Bob Adams"), PersonName.Parse("Ann Lee"), true) < 0);
             Assert.True(PersonName.Parse("Mr Ann Lee") == PersonName.Parse("ann lee"));
+
+            PersonName named = new PersonName();
+            named.FirstName = "Ann";
+            Assert.False(PersonName.IsNullOrEmpty(named));
 
             BinaryFormatter formatter = new BinaryFormatter();
             MemoryStream stream = new MemoryStream();

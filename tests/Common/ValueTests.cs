@@ -54,6 +54,8 @@ namespace SyteVia.Tests.Common
             Assert.Equal(9, SafeValue.Generic(null, 9, typeof(int)));
             Assert.Equal(9, SafeValue.Generic(DBNull.Value, 9, typeof(int)));
             Assert.Equal(DayOfWeek.Tuesday, SafeValue.Generic(2, typeof(DayOfWeek)));
+            Assert.Equal(DayOfWeek.Friday, SafeValue.Generic("Friday", typeof(DayOfWeek)));
+            Assert.Equal(DayOfWeek.Friday, SafeValue.Generic<DayOfWeek>("Friday", DayOfWeek.Sunday));
             Assert.Equal(4, SafeValue.Generic<int>("four", 4));
         }
 
@@ -76,6 +78,8 @@ namespace SyteVia.Tests.Common
         {
             byte[] buffer = Encoding.UTF8.GetBytes("a\0b\0\0");
             Assert.Equal(new[] { "a", "b" }, StringUtility.ByteArrayToStringArray(buffer, buffer.Length));
+            Assert.Equal(new[] { "a", "b" }, StringUtility.ConvertByteArrayToStringArray(buffer, buffer.Length));
+            Assert.Null(StringUtility.ConvertByteArrayToStringArray(new byte[0], 0));
             Assert.Equal("ab", StringUtility.ByteArrayToString(StringUtility.StringToByteArray("ab\0"), 3));
 
             Assert.Equal("Is it...w?", StringUtility.Ellipses("Is it ready now?", 10));
@@ -118,7 +122,8 @@ namespace SyteVia.Tests.Common
         [Fact]
         public void CommandLineSwitchesAreRead()
         {
-            CommandLineArgs args = new CommandLineArgs(new[] { "-name=Ann", "--mode:fast", "/out", "\"file.txt\"", "-verbose" });
+            CommandLineArgs args = new CommandLineArgs(new[] { "-name=Ann", "--mode:fast", "/out", "\"file.txt\"", "-verbose", "-log", "C:\\logs\\a.txt" });
+            Assert.Equal("C:\\logs\\a.txt", args["log"]);
             Assert.Equal("Ann", args["name"]);
             Assert.Equal("fast", args["mode"]);
             Assert.Equal("file.txt", args["out"]);

@@ -39,9 +39,8 @@ namespace SyteVia.Common
 
                 if ((ex.Data != null) && (ex.Data.Count > 0))
                 {
-                    // Casting each key to string throws for a non-string key; that escapes the
-                    // inner try and ends the listing through the outer catch.
-                    foreach (string key in ex.Data.Keys)
+                    // Keys may be of any type; each is printed through string.Format.
+                    foreach (object key in ex.Data.Keys)
                     {
                         try
                         {
@@ -127,8 +126,8 @@ namespace SyteVia.Common
             // Data is read without a null check; the base Exception creates it on demand.
             if (sourceException.Data.Count == 0) return;
 
-            // A non-string key makes the cast throw and stops the copy partway through.
-            foreach (string key in sourceException.Data.Keys)
+            // Keys of any type are copied as they are.
+            foreach (object key in sourceException.Data.Keys)
             {
                 // Existing target keys are overwritten, so source values win.
                 SetExceptionData(targetException, key, sourceException.Data[key]);

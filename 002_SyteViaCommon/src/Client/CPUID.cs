@@ -53,8 +53,8 @@ namespace SyteVia.Common.Client
                 };
                 // Blocks until the tool exits, because the file is read right after and would
                 // otherwise be missing or half-written.
-                var x = Process.Start(p);
-                x.WaitForExit();
+                using (var x = Process.Start(p))
+                    x.WaitForExit();
 
                 // Remembered so the retry below does not launch the tool a second time in one
                 // call.
@@ -87,8 +87,8 @@ namespace SyteVia.Common.Client
                     WindowStyle = ProcessWindowStyle.Hidden,
                     FileName = Resources.CPUIDProcess
                 };
-                var x = Process.Start(p);
-                x.WaitForExit();
+                using (var x = Process.Start(p))
+                    x.WaitForExit();
 
                 if (IOUtility.FileExistsAndNotEmpty(configPath))
                 {

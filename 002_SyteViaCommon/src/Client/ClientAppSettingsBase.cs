@@ -274,7 +274,7 @@ namespace SyteVia.Common.Client
 		/// <summary>
 		/// Gets or sets whether application is first run.
 		/// </summary>
-		[ApplicationScopedSettingAttribute()]
+		[UserScopedSettingAttribute()]
 		[DefaultSettingValueAttribute("true")]
 		public virtual bool FirstRun
 		{
@@ -297,7 +297,8 @@ namespace SyteVia.Common.Client
 		/// <summary>
 		/// Gets or sets the saved schema version.
 		/// </summary>
-		[ApplicationScopedSettingAttribute()]
+		[UserScopedSettingAttribute()]
+		[SettingsSerializeAsAttribute(SettingsSerializeAs.Binary)]
 		[DefaultSettingValueAttribute(null)]
 		public Version SavedSchemaVersion
 		{

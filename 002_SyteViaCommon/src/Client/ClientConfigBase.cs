@@ -339,6 +339,8 @@ namespace SyteVia.Common.Client
                 if (IsConstructorLoading(type))
                     return;
 
+                // The path lock is taken before the type lock, in the same order as Load.
+                lock (IOUtility.GetPathSyncLock(FileFullName))
                 lock (_TypeLocksSyncLock)
                 {
                     if (IsConstructorLoading(type))

@@ -299,9 +299,8 @@ namespace SyteVia.Common.Client
 
                 // With UseShellExecute on, Start may hand the file to an already running
                 // application, so the process object need not stand for the program that shows the
-                // file.
-                process.Start();
-                if (waitForExit)
+                // file; Start then returns false and there is no process to wait for.
+                if (process.Start() && waitForExit)
                 {
                     // The process may already have finished by the time Start returns, so the wait
                     // is skipped in that case.

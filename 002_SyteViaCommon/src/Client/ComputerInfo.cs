@@ -37,7 +37,7 @@ namespace SyteVia.Common.Client
         private string domain;
         private string directXVersion;
         private InstalledAV installedAntiVirus;
-        private int videoMemory;
+        private long videoMemory;
         private string filterLicenseFile = string.Empty;
         private OperatingSystems ? operatingSystem = null;
         private bool? hasCDRom = null;
@@ -783,7 +783,7 @@ namespace SyteVia.Common.Client
             }
         }
 
-        public int VideoMemory
+        public long VideoMemory
         {
             get
             {
@@ -794,7 +794,7 @@ namespace SyteVia.Common.Client
                     {
                         ManagementObjectSearcher MOS = new ManagementObjectSearcher(@"Select AdapterRAM from Win32_VideoController");
                         foreach (ManagementObject MO in MOS.Get())
-                            this.videoMemory = Convert.ToInt32(MO["AdapterRAM"].ToString());
+                            this.videoMemory = Convert.ToInt64(MO["AdapterRAM"].ToString());
                     }
 
                     return videoMemory;

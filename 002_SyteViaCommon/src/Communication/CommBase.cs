@@ -205,19 +205,23 @@ namespace SyteVia.Common.Communication
                 maxRetryCount = MaxRetryCount;
 
             // Counts are keyed by the delegate's type, not the delegate instance. Two operations
-            // whose delegates share a type therefore share one count.
-            var currentRetryCount = GetRetryCount(retryFunction.GetType());
+            // whose delegates share a type therefore share one count. The read, check and raise
+            // share the count's lock, so two failing callbacks can't both pass at the limit.
+            int currentRetryCount;
+            lock (_retryDictionarySyncObj)
+            {
+                currentRetryCount = GetRetryCount(retryFunction.GetType());
 
-            // The check is strict, so with a limit of 3 the stored counts 0, 1, 2 and 3 all pass
-            // and listeners can be notified four times before null is returned. A limit of 0 never
-            // stops notification.
-            if (maxRetryCount != 0 && currentRetryCount > maxRetryCount)
-                return null;
+                // With a limit of 3 the stored counts 0, 1 and 2 pass, so listeners are notified
+                // three times before null is returned. A limit of 0 never stops notification.
+                if (maxRetryCount != 0 && currentRetryCount >= maxRetryCount)
+                    return null;
 
-            // The count is raised before listeners run, so a handler that fails again and
-            // re-enters here sees the higher count. The args carry the attempt number, which is
-            // the previous count plus 1.
-            IncrementRetryCount(retryFunction.GetType());
+                // The count is raised before listeners run, so a handler that fails again and
+                // re-enters here sees the higher count. The args carry the attempt number, which
+                // is the previous count plus 1.
+                IncrementRetryCount(retryFunction.GetType());
+            }
 
             RetryEventArgs result;
             try

@@ -362,7 +362,7 @@ namespace SyteVia.Common.Communication
                 {
                     // Upper-cased because the host keys below are stored in upper case and the
                     // dictionary uses the default, case-sensitive comparer.
-                    string host = uri.Host.ToUpper();
+                    string host = uri.Host.ToUpperInvariant();
                     if (host != null)
                     {
                         // The host table is built once and kept in a shared global, so later calls

@@ -64,10 +64,11 @@ namespace SyteVia.Common.Cryptography
             byte[] tmpSource = encoding.GetBytes(data);
 
             //Compute hash based on source data.
-            var md5 = new MD5CryptoServiceProvider();
             string hashString = "";
 
-            byte[] tmpHash = md5.ComputeHash(tmpSource);
+            byte[] tmpHash;
+            using (var md5 = new MD5CryptoServiceProvider())
+                tmpHash = md5.ComputeHash(tmpSource);
 
             foreach (byte t in tmpHash)
             {

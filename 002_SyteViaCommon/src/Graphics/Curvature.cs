@@ -630,7 +630,7 @@ namespace SyteVia.Common.Graphics
                 {
                     curveBottomLeft = new ArcData(r.Left - c.BottomLeft, r.Bottom - c.BottomLeft, c.BottomLeft, c.BottomLeft,
                        90, -90);
-                    bottomLeftStart = new Point(System.Math.Max(r.Left - c.BottomLeft / 2, 2), r.Bottom);
+                    bottomLeftStart = new Point(System.Math.Max(r.Left - c.BottomLeft / 2, 0), r.Bottom);
                     bottomLeftEnd = new Point(r.Left, System.Math.Max(r.Bottom - c.BottomLeft / 2, 0));
                 }
                 else

@@ -26,9 +26,9 @@ namespace SyteVia.Common.Logging
             sb.Append(string.Format("{0}: {1}{2}", Properties.Resources.Message, logEntry.Exception.Message, Environment.NewLine));
             sb.Append(string.Format("{0}: {1}{2}", Properties.Resources.Source, SafeDisplay(logEntry.Exception.Source), Environment.NewLine));
             sb.Append(string.Format("{0}: {1}{2}", Properties.Resources.TargetSite, SafeDisplay(logEntry.Exception.TargetSite), Environment.NewLine));
-            // Each stack trace line break is preceded by a tab so the frames stay visually
+            // Each stack trace line break is followed by a tab so the frames stay visually
             // indented in the event text.
-            sb.Append(string.Format("{0}: {1}{2}", Properties.Resources.StackTrace, SafeDisplay(logEntry.Exception.StackTrace).Replace("\n", "\t\n"), Environment.NewLine));
+            sb.Append(string.Format("{0}: {1}{2}", Properties.Resources.StackTrace, SafeDisplay(logEntry.Exception.StackTrace).Replace("\n", "\n\t"), Environment.NewLine));
 
             // Each inner exception is written one tab deeper than the top-level block.
             if (logEntry.InnerException != null)
@@ -41,7 +41,7 @@ namespace SyteVia.Common.Logging
                     sb.Append(string.Format("{0}{0}{1}: {2}{3}", "\t", Properties.Resources.Message, ed.Message, Environment.NewLine));
                     sb.Append(string.Format("{0}{0}{1}: {2}{3}", "\t", Properties.Resources.Source, ed.Source, Environment.NewLine));
                     sb.Append(string.Format("{0}{0}{1}: {2}{3}", "\t", Properties.Resources.TargetSite, SafeDisplay(ed.TargetSite), Environment.NewLine));
-                    sb.Append(string.Format("{0}{0}{1}: {2}{3}", "\t", Properties.Resources.StackTrace, SafeDisplay(ed.StackTrace).Replace("\n", "\t\n"), Environment.NewLine));
+                    sb.Append(string.Format("{0}{0}{1}: {2}{3}", "\t", Properties.Resources.StackTrace, SafeDisplay(ed.StackTrace).Replace("\n", "\n\t"), Environment.NewLine));
                 }
             }
 

@@ -176,18 +176,16 @@ namespace SyteVia.Common.Logging
             try
             {
                 // Loop over all the items in the Data collection
-                foreach (string key in ex.Data.Keys)
+                foreach (object key in ex.Data.Keys)
                 {
-                    // Keys that are not strings make the foreach cast throw, which ends this
-                    // level's loop through the outer catch but still moves on to the inner
-                    // exception.
+                    // Keys that are not strings are added under their text.
                     try
                     {
                         // Get the value
                         object value = ex.Data[key];
 
                         // Add the value to the extended property collection
-                        this.AddExtendedPropertyValue(key, value);
+                        this.AddExtendedPropertyValue(key.ToString(), value);
                     }
                     catch
                     {

@@ -38,7 +38,7 @@ namespace SyteVia.Common.Security
 		[DllImport("advapi32.dll", SetLastError = true, CharSet = CharSet.Auto)]
 		internal static extern bool ConvertSidToStringSid(
 			IntPtr Sid,
-			[In, Out, MarshalAs(UnmanagedType.LPTStr)] ref string StringSid);
+			out IntPtr StringSid);
 
 		[DllImport("advapi32.dll", SetLastError = true, CharSet = CharSet.Auto)]
 		internal static extern bool ConvertStringSidToSid(
@@ -74,6 +74,7 @@ namespace SyteVia.Common.Security
 			int err;
 			int use;
 			string strSid;
+			IntPtr ptrStringSid;
 
 			ptrSid = IntPtr.Zero;
 			cbSid = 0;
@@ -106,10 +107,12 @@ namespace SyteVia.Common.Security
 				if (LookupAccountName(null, name, ptrSid, ref cbSid, referencedDomainName, ref cchReferencedDomainName, out use))
 				{
 					// convert the ptr to a string form
-					if (ConvertSidToStringSid(ptrSid, ref strSid))
+					if (ConvertSidToStringSid(ptrSid, out ptrStringSid))
 					{
-						// The string SID is already marshalled into managed memory, so the native
-						// SID can be released before returning.
+						// The system allocates the string SID with LocalAlloc, which FreeHGlobal
+						// releases once it is copied into managed memory, as it does the native SID.
+						strSid = Marshal.PtrToStringAuto(ptrStringSid);
+						Marshal.FreeHGlobal(ptrStringSid);
 						Marshal.FreeHGlobal(ptrSid);
 						return strSid;
 					}

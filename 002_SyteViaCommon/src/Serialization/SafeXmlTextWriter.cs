@@ -100,10 +100,10 @@ namespace SyteVia.Common.Serialization
             // thrown on. For example, with a single-byte code page that lacks "é", "café" is
             // written as "caf". With UTF-16, only malformed input such as an unpaired surrogate is
             // dropped.
-            byte[] utfBytes = this.UtfEncoder.GetBytes(text);
+            byte[] utfBytes = this.UtfEncoder.GetBytes(text ?? string.Empty);
             // The text is decoded with the same encoding, so the string passed on contains only
-            // characters that survived encoding. A null text fails in GetBytes before reaching the
-            // base writer.
+            // characters that survived encoding. A null text is taken as empty, which the base
+            // writer also writes nothing for.
             string stringClean = this.UtfEncoder.GetString(utfBytes);
             base.WriteString(stringClean);
         }

@@ -746,7 +746,7 @@ namespace SyteVia.Common.Serialization
 			SerializationBase.ToEncryptedXML<SerializationBase>( this, writer, rootAttribute );
 		}
 
-		public virtual string ToEncryptedXM<T>() where T : SerializationBase
+		public virtual string ToEncryptedXML<T>() where T : SerializationBase
 		{
 			// The cast gives null when this instance is not a T, and the null is forwarded to the
 			// encrypting overload.

@@ -54,10 +54,10 @@ namespace SyteVia.Common.Serialization
                 if (extraTypes != null)
                     foreach (var t in extraTypes)
                         serializerSignature += string.Format(CultureInfo.InvariantCulture, ":{0}", t.ToString());
-                // Only the root element name enters the key; roots that differ in namespace alone
-                // share one cached serializer.
+                // The root element name, namespace and nullability enter the key, so roots that
+                // differ in any of them get their own serializer.
                 if (root != null)
-                    serializerSignature += string.Format(CultureInfo.InvariantCulture, ":{0}", root.ElementName);
+                    serializerSignature += string.Format(CultureInfo.InvariantCulture, ":{0}:{1}:{2}", root.ElementName, root.Namespace, root.IsNullable);
 
                 if (!serializerDictionary.ContainsKey(serializerSignature))
                 {

@@ -37,11 +37,9 @@ namespace SyteVia.Common.TypeConverters
 		/// <returns>true if this converter can perform the conversion; otherwise, false.</returns>
 		public override bool CanConvertTo(ITypeDescriptorContext context, Type destinationType)
 		{
-			//Simple check:  if the type implements RequiredBaseType, then we can handle it.
-			if (ReflectionUtility.IsImplementationOf(destinationType, typeof(RequiredBaseType)))
+			//Simple check:  XML text is the one destination that ConvertTo writes itself.
+			if (destinationType == typeof(string))
 			{
-				// This checks the destination type against RequiredBaseType, while ConvertTo
-				// itself only handles a destination of string.
 				return true;
 			}
 

@@ -200,7 +200,9 @@ namespace SyteVia.Common.Types
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            // Equals compares the type, then GUIDs or IDs, so records equal by GUID may differ in
+            // ID and the other way round; only the type is shared by every equal pair.
+            return GetType().GetHashCode();
         }
 
         public override bool Equals(object obj)
@@ -249,6 +251,9 @@ namespace SyteVia.Common.Types
                 case "updatedDate":
                     UpdatedDate = helper.ReadElementAsNullableDateTime();
                     break;
+                case "isMarkedDeleted":
+                    IsMarkedDeleted = helper.ReadElementAsBool();
+                    break;
                 default:
                     base.ReadXmlItem(helper);
                     break;
@@ -265,6 +270,7 @@ namespace SyteVia.Common.Types
             helper.WriteElement("insertedDate", InsertedDate);
             helper.WriteElement("updatedBy", UpdatedBy);
             helper.WriteElement("updatedDate", UpdatedDate);
+            helper.WriteElement("isMarkedDeleted", IsMarkedDeleted);
         }
 
         #endregion

@@ -312,9 +312,9 @@ namespace SyteVia.Common.Types
         #region Instance Members
 
         /// <summary>
-        /// _HasData is set only by the constructors; the property setters leave it as it is. The
-        /// cache fields below use String.Empty to mean "not built yet", so a format whose result is
-        /// empty is rebuilt on every read.
+        /// _HasData is set by the constructors and the property setters. The cache fields below use
+        /// String.Empty to mean "not built yet", so a format whose result is empty is rebuilt on
+        /// every read.
         /// </summary>
         private bool _HasData;
         private string _Prefix;
@@ -438,8 +438,8 @@ namespace SyteVia.Common.Types
         public string Prefix
         {
             get { return this._Prefix; }
-            // Clears the cached BasicName and FullName formats in both orders so they are rebuilt
-            // on the next read.
+            // Clears the cached formats and keys so they are rebuilt on the next read, and sets
+            // again whether the name has data.
             set { this._Prefix = value; this.InvalidateDerived(); }
         }
 
@@ -615,7 +615,7 @@ namespace SyteVia.Common.Types
         /// <summary>
         /// Gets a hash code for indexing object
         /// </summary>
-        public override int GetHashCode() { return base.GetHashCode(); }
+        public override int GetHashCode() { return this.PersonNameAlpha.GetHashCode(); }
 
         /// <summary>
         /// Converts this type to it's string description.
@@ -900,10 +900,17 @@ namespace SyteVia.Common.Types
         private void InvalidateDerived()
         {
             // Invalidate derived member variables
+            this._PersonNameAlpha = String.Empty;
+            this._PersonNameAlphaLastNameFirst = String.Empty;
             this._BasicName = String.Empty;
             this._BasicNameLastNameFirst = String.Empty;
             this._FullName = String.Empty;
             this._FullNameLastNameFirst = String.Empty;
+
+            // Determine of this instance has name data
+            this._HasData = string.IsNullOrEmpty(this._FirstName) == false ||
+                            string.IsNullOrEmpty(this._MiddleName) == false ||
+                            string.IsNullOrEmpty(this._LastName) == false;
         }
 
         /// <summary>

@@ -175,8 +175,8 @@ namespace SyteVia.ClientUpdater.Library
             try
             {
                 string path = ClientUpdaterExceptionFilePath;
-                // EnsureFileDeleted returns only once the previous file is gone. Any error while
-                // saving is swallowed, so reporting goes on without the file.
+                // EnsureFileDeleted removes the previous file if it can. Any error while saving is
+                // swallowed, so reporting goes on without the file.
                 EnsureFileDeleted(path);
                 ExceptionSerializer.SerializeExceptionToFile(ex, path);
             }
@@ -402,7 +402,7 @@ namespace SyteVia.ClientUpdater.Library
         public static string GetFileNameNoExtension(string fileName)
         {
             FileInfo info = new FileInfo(fileName);
-            return info.Name.Replace(info.Extension, "");
+            return Path.GetFileNameWithoutExtension(info.Name);
         }
 
         public static string[] GetFileNamesNoExtension(string[] fileNames)
@@ -608,6 +608,11 @@ namespace SyteVia.ClientUpdater.Library
                 {
                     //if we can open the file for exclusive access, then it's not being used by anything else
                 }
+            }
+            catch (UnauthorizedAccessException) when ((file.Attributes & FileAttributes.ReadOnly) == FileAttributes.ReadOnly)
+            {
+                // A read-only file can't be opened for writing; its attributes are cleared below
+                // and the move test decides.
             }
             catch
             {
@@ -818,11 +823,12 @@ namespace SyteVia.ClientUpdater.Library
         public static void EnsureFileDeleted(string path)
         {
             FileInfo fi = new FileInfo(path);
-            string processName = fi.Name.Replace(fi.Extension, "");
+            string processName = Path.GetFileNameWithoutExtension(fi.Name);
             // Each pass resets attributes and tries to delete. It then kills every process whose
-            // name equals the file name without extension and waits two seconds. The loop has no
-            // retry limit and returns only once the file is gone.
-            while (File.Exists(path))
+            // name equals the file name without extension and waits two seconds. After ten passes
+            // a file that another process holds, or that can't be deleted, is left in place.
+            int passes = 0;
+            while (File.Exists(path) && passes++ < 10)
             {
                 try
                 {

@@ -121,12 +121,18 @@ namespace SyteVia.ClientUpdater.WaitForExecutablesExitProcess
             string hostWorkingDirectory = "";
 
             // The per-appId mutex serialises helpers for one application, so a second helper
-            // blocks here until the first one leaves the using block.
-            using (Mutex mutex = new Mutex(true, string.Format(CultureInfo.InvariantCulture, "WaitApplication_{0}", appId)))
+            // blocks here until the first one releases it at the end of the using block.
+            using (Mutex mutex = new Mutex(false, string.Format(CultureInfo.InvariantCulture, "WaitApplication_{0}", appId)))
             {
-                // Created with initial ownership, so this wait returns at once for the owner; for
-                // a later helper it blocks until the earlier one releases.
-                mutex.WaitOne();
+                // A later helper blocks here until the earlier one releases; a helper that died
+                // leaves the mutex abandoned, and the wait still takes it.
+                try
+                {
+                    mutex.WaitOne();
+                }
+                catch (AbandonedMutexException)
+                {
+                }
 
                 try
                 {
@@ -205,10 +211,17 @@ namespace SyteVia.ClientUpdater.WaitForExecutablesExitProcess
                                     {
                                         if (!createdNew)
                                         {
-                                            // The mutex is acquired and then released when
-                                            // disposed, so this only waits until the holder lets
-                                            // go.
-                                            mutexAppInstance.WaitOne();
+                                            // The mutex is acquired and released at once, so this
+                                            // only waits until the holder lets go; a holder that
+                                            // ended without releasing leaves it abandoned.
+                                            try
+                                            {
+                                                mutexAppInstance.WaitOne();
+                                            }
+                                            catch (AbandonedMutexException)
+                                            {
+                                            }
+                                            mutexAppInstance.ReleaseMutex();
                                         }
                                     }
                                 }
@@ -242,8 +255,17 @@ namespace SyteVia.ClientUpdater.WaitForExecutablesExitProcess
                         }
                     }
                 }
-                catch
+                catch (Exception ex)
                 {
+                    // A failure to read the launch file, wait or resume is reported like a failed
+                    // activation, and nothing is started.
+                    UpdateError = true;
+                    Common.ReportException(ex, true);
+                    Environment.ExitCode = 4;
+                }
+                finally
+                {
+                    mutex.ReleaseMutex();
                 }
             }
 

@@ -72,8 +72,8 @@ namespace SyteVia.Common.Serialization
 
         public override void WriteString(string text)
         {
-            // A null text throws here, before the base writer is reached.
-            byte[] buffer = UtfEncoder.GetBytes(text);
+            // A null text is taken as empty, which the base writer also writes nothing for.
+            byte[] buffer = UtfEncoder.GetBytes(text ?? string.Empty);
             // Decoding the bytes back yields the input minus anything the code page could not
             // hold, e.g. an unpaired surrogate is dropped.
             string convertedText = UtfEncoder.GetString(buffer);

@@ -116,10 +116,10 @@ namespace SyteVia.Common.Serialization
             // another thread.
             lock (_CreateXmlSerializerSyncLock)
             {
-                // Key example: NS.Foo with extraTypes {double, string} and root element "Bar"
-                // gives "NS.Foo:System.Double:System.String:Bar". Order of extraTypes is part of
-                // the key, so the same set in another order gets its own serializer. type must not
-                // be null.
+                // Key example: NS.Foo with extraTypes {double, string} and root element "Bar" in no
+                // namespace gives "NS.Foo:System.Double:System.String:Bar::False". Order of
+                // extraTypes is part of the key, so the same set in another order gets its own
+                // serializer. type must not be null.
                 string serializerKey = type.ToString();
                 if (extraTypes != null)
                 {
@@ -133,9 +133,9 @@ namespace SyteVia.Common.Serialization
 
                 if (root != null)
                 {
-                    // Only ElementName goes into the key, so roots that differ only in namespace
-                    // or other settings share the serializer cached first.
-                    serializerKey += string.Format(CultureInfo.InvariantCulture, ":{0}", root.ElementName);
+                    // ElementName, Namespace and IsNullable go into the key, so roots that differ
+                    // in any of them get their own serializer.
+                    serializerKey += string.Format(CultureInfo.InvariantCulture, ":{0}:{1}:{2}", root.ElementName, root.Namespace, root.IsNullable);
                 }
 
                 // The cache matters beyond speed. XmlSerializer constructors other than (Type) and
