@@ -29,17 +29,18 @@ namespace SyteVia.Tests.Common
     public class FlakyClient : CommBase
     {
         public int Calls;
+        public int Failures = 1;
 
         public int GetAnswer()
         {
             try
             {
-                if (++this.Calls < 2) throw new WebException("no route", WebExceptionStatus.ConnectFailure);
+                if (++this.Calls <= this.Failures) throw new WebException("no route", WebExceptionStatus.ConnectFailure);
                 return 42;
             }
             catch (Exception ex)
             {
-                if (this.OnRetry(new Func<int>(this.GetAnswer), false, new ArrayList(), ex) == null) throw;
+                if (!this.OnRetrySimple(new Func<int>(this.GetAnswer), false, new ArrayList(), ex)) throw;
                 return (int)this.RetryFunctionReturnValue;
             }
         }
@@ -156,6 +157,21 @@ namespace SyteVia.Tests.Common
             Assert.Equal(42, client.GetAnswer());
             Assert.Equal(2, client.Calls);
             Assert.True(client.RetryFunctionCalled);
+        }
+
+        [Fact]
+        public void CallThatKeepsFailingIsLoggedWhenItsRetriesRunOut()
+        {
+            string source = UseEventLog("Retry Test");
+            RetryManager.Instance.SilentRetry = true;
+            RetryManager.Instance.MaxRetryCount = 0;
+            FlakyClient client = new FlakyClient { Failures = int.MaxValue, MaxRetryCount = 2 };
+            client.Retry += (sender, e) => RetryManager.Instance.AutoRetryAndShowMessage(e);
+
+            Exception thrown = Record.Exception(() => client.GetAnswer());
+            Assert.IsType<WebException>(ExceptionUtility.GetRealException(thrown));
+            Assert.Equal(3, client.Calls);
+            Assert.Single(LoggedBy(source));
         }
 
         [Fact]

@@ -212,9 +212,11 @@ namespace SyteVia.Common.Communication
             {
                 currentRetryCount = GetRetryCount(retryFunction.GetType());
 
-                // With a limit of 3 the stored counts 0, 1 and 2 pass, so listeners are notified
-                // three times before null is returned. A limit of 0 never stops notification.
-                if (maxRetryCount != 0 && currentRetryCount >= maxRetryCount)
+                // The check is strict, so with a limit of 3 the stored counts 0, 1, 2 and 3 all
+                // pass. The fourth notice carries a count above the limit, and listeners are
+                // expected to decline it, as RetryManager.ValidateRetryCount does, and to log the
+                // give-up. A limit of 0 never stops notification.
+                if (maxRetryCount != 0 && currentRetryCount > maxRetryCount)
                     return null;
 
                 // The count is raised before listeners run, so a handler that fails again and
