@@ -29,13 +29,13 @@ namespace SyteVia.ClientUpdater.Library
             // Only "true" or "yes", in any case, turns the machine list on; a missing or any other
             // value leaves it off.
             bool debugMachine = false;
-            string syteviadebugmachinenames = ConfigurationManager.AppSettings["DebugMachineNamesEnabled"];
-            if (!string.IsNullOrEmpty( syteviadebugmachinenames))
+            string debugMachineNamesEnabled = ConfigurationManager.AppSettings["DebugMachineNamesEnabled"];
+            if (!string.IsNullOrEmpty( debugMachineNamesEnabled))
             {
-                debugMachine = (string.Compare(syteviadebugmachinenames, "true", true) == 0);
+                debugMachine = (string.Compare(debugMachineNamesEnabled, "true", true) == 0);
                 if (!debugMachine)
                 {
-                    debugMachine = (string.Compare(syteviadebugmachinenames, "yes", true) == 0);
+                    debugMachine = (string.Compare(debugMachineNamesEnabled, "yes", true) == 0);
                 }
             }
             return debugMachine;
@@ -51,11 +51,11 @@ namespace SyteVia.ClientUpdater.Library
             bool debugMachine = false;
             // Entries are split on ';' or ',' and not trimmed, then compared with machineName
             // ignoring case. A missing or empty setting matches no machine.
-            string syteviadebugmachinenames = ConfigurationManager.AppSettings["DebugMachineNames"];
+            string debugMachineNames = ConfigurationManager.AppSettings["DebugMachineNames"];
             string[] names;
-            if (!string.IsNullOrEmpty(syteviadebugmachinenames))
+            if (!string.IsNullOrEmpty(debugMachineNames))
             {
-                names = syteviadebugmachinenames.Split(new char[] { ';', ',' });
+                names = debugMachineNames.Split(new char[] { ';', ',' });
                 foreach (string name in names)
                 {
                     if (string.Compare(name, machineName, true) == 0)
@@ -99,7 +99,7 @@ namespace SyteVia.ClientUpdater.Library
             Process p = Process.GetCurrentProcess();
             // The message box blocks this thread until dismissed, leaving time to attach a
             // debugger to the process id it shows.
-            MessageBox.Show(string.Format("To debug {0}, please attach debugger to running process ({1})'{2}'", productName, p.Id.ToString(), p.ProcessName), productName);
+            MessageBox.Show(string.Format("To debug {0}, please attach debugger to running process ({1})'{2}'", productName, p.Id, p.ProcessName), productName);
 
             return true;
         }
@@ -195,8 +195,7 @@ namespace SyteVia.ClientUpdater.Library
                 string path = ClientUpdaterExceptionFilePath;
                 if (System.IO.File.Exists(path))
                 {
-                    Exception ex = ExceptionSerializer.DeserializeExceptionFromFile(path);
-                    return ex;
+                    return ExceptionSerializer.DeserializeExceptionFromFile(path);
                 }
             }
             catch
@@ -274,7 +273,7 @@ namespace SyteVia.ClientUpdater.Library
                     newfiles = AddManifestFile(file, newfiles);
                 }
             }
-            return newfiles.ToArray<string>();
+            return newfiles.ToArray();
         }
         public static List<XmlElement> GetManifestProperties(Manifest m)
         {
@@ -308,8 +307,7 @@ namespace SyteVia.ClientUpdater.Library
                 return null;
             if (string.Compare(element.Name, "properties", true) != 0)
                 return null;
-            List<XmlElement> list = GetXmlNodeList(element, false);
-            return list;
+            return GetXmlNodeList(element, false);
         }
         /// <summary>
         /// addParameterElement is false only for the top call, which is how the root is left out
@@ -919,7 +917,6 @@ namespace SyteVia.ClientUpdater.Library
 
             if (!System.IO.File.Exists(targetPath))
             {
-                string[] names = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceNames();
                 using (System.IO.Stream inStream = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream(resourceName))
                 {
                     using (System.IO.FileStream outStream = new System.IO.FileStream(targetPath, System.IO.FileMode.Create, System.IO.FileAccess.Write))

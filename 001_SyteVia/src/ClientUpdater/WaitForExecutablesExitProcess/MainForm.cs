@@ -159,9 +159,8 @@ namespace SyteVia.ClientUpdater.WaitForExecutablesExitProcess
                                 {
                                     // With no process of that name, the file under the host
                                     // directory is checked for a lock instead.
-                                    string hostWorkingDirectory = this.HostWorkingDirectory;
+                                    this.CheckAddRunningFileName(Path.Combine(this.HostWorkingDirectory, fileName));
 
-                                    this.CheckAddRunningFileName(Path.Combine(hostWorkingDirectory, fileName));
                                 }
                             }
                             catch
