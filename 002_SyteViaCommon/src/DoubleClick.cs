@@ -34,7 +34,7 @@ namespace SyteVia.Common
 
 	    private bool isFirstClick = true;
 		private bool isDoubleClick;
-		private int millseconds;
+		private int milliseconds;
 
 		private Timer doubleClickTimer;
 
@@ -53,15 +53,15 @@ namespace SyteVia.Common
             }
         }
 
-        private int Millseconds
+        private int Milliseconds
 		{
 			get
 			{
-				return millseconds;
+				return milliseconds;
             }
 			set
 			{
-				millseconds = value;
+				milliseconds = value;
             }
 		}
 
@@ -141,7 +141,7 @@ namespace SyteVia.Common
 		    // when an event is raised.
 		    if (!IsFirstClick)
 		    {
-		        if (Millseconds < SystemInformation.DoubleClickTime)
+		        if (Milliseconds < SystemInformation.DoubleClickTime)
 		        {
 		            IsDoubleClick = true;
 		        }
@@ -173,9 +173,9 @@ namespace SyteVia.Common
 
 		private void DoTimerTick(object sender, System.EventArgs e)
 		{
-            Millseconds += 100;
+            Milliseconds += 100;
 
-            if (Millseconds < SystemInformation.DoubleClickTime)
+            if (Milliseconds < SystemInformation.DoubleClickTime)
             {
                 return;
             }
@@ -194,7 +194,7 @@ namespace SyteVia.Common
             // Resetting here lets the next press start a new detection cycle.
             IsFirstClick = true;
             IsDoubleClick = false;
-            Millseconds = 0;
+            Milliseconds = 0;
         }
     }
 }

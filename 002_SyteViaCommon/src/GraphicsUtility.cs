@@ -173,8 +173,7 @@ namespace SyteVia.Common
         {
             using (var g = form.CreateGraphics())
             {
-                var dpiMultiplier = ((g.DpiY - 96) / 96) + 1.0f;
-                return dpiMultiplier;
+                return ((g.DpiY - 96) / 96) + 1.0f;
             }
         }
 
@@ -182,9 +181,7 @@ namespace SyteVia.Common
         {
             using (var bitmap = icon.ToBitmap())
             {
-                var image = CreateTransparentImage(bitmap);
-
-                return image;
+                return CreateTransparentImage(bitmap);
             }
         }
 

@@ -14,7 +14,7 @@ namespace SyteVia.Common
         #region Private Members
 
         private bool _isSupported = true;
-        private const string _attributeSeperator = ",";
+        private const string _attributeSeparator = ",";
         /// <summary>
         /// Caches filled on first use. No locking, so two threads at start can each build the
         /// cache.

@@ -1911,7 +1911,7 @@ namespace SyteVia.Common
           // This resolves to Enum<T>(object, T), which has no struct constraint. String input is
           // parsed by name; other input follows the rules of System.Enum.ToObject.
           if (typeof(T).IsEnum)
-              return Enum<T>(value, (T)defaultValue);
+              return Enum<T>(value, defaultValue);
 
           // Target types not handled above, such as byte, char or AssemblyName, give the default
           // without any conversion attempt.

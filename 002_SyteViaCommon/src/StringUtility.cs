@@ -208,8 +208,7 @@ namespace SyteVia.Common
             string hexBlue = color.B.ToString("X2");
             // Alpha is not written, so the result is always six upper-case digits, for example red
             // 255, green 128, blue 0 gives "FF8000".
-            string hexColor = hexRed + hexGreen + hexBlue;
-            return hexColor;
+            return hexRed + hexGreen + hexBlue;
         }
 
         /// <summary>
@@ -707,8 +706,7 @@ namespace SyteVia.Common
         /// <returns></returns>
         public static System.Collections.Specialized.NameValueCollection ParseQueryString(string queryString)
         {
-            System.Collections.Specialized.NameValueCollection querystringCollection = System.Web.HttpUtility.ParseQueryString(queryString);
-            return querystringCollection;
+            return System.Web.HttpUtility.ParseQueryString(queryString);
         }
 
         /// <summary>

@@ -118,7 +118,7 @@ namespace SyteVia.Common
 
 		#endregion
 
-		#region Public Properities
+		#region Public Properties
 
 		/// <summary>
 		/// The timer encapsulated.

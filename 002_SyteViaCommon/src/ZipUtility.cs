@@ -160,7 +160,7 @@ namespace SyteVia.Common
         {
             // This returns at once. Every event is raised on a thread pool thread, so Windows
             // Forms handlers have to marshal to the UI thread themselves.
-            ThreadPool.QueueUserWorkItem(new WaitCallback(StartUnZipingProcess), BuildArguments(extractFromFile,extractToFolder));              
+            ThreadPool.QueueUserWorkItem(new WaitCallback(StartUnZippingProcess), BuildArguments(extractFromFile,extractToFolder));              
         }
         
         /// <summary>
@@ -212,7 +212,7 @@ namespace SyteVia.Common
         /// </returns>
         protected object[] BuildArguments(string extractFromFile, string extractToFolder)
         {
-            // Index order here must match the casts in StartUnZipingProcess.
+            // Index order here must match the casts in StartUnZippingProcess.
             object[] args = new object[2];           
             args[0] = extractFromFile;
             args[1] = extractToFolder;
@@ -231,11 +231,11 @@ namespace SyteVia.Common
         /// <param name="args">
         /// Array containing all the arguments being sent on the threadpool queue.
         /// </param> 
-        private void StartUnZipingProcess(object args)
+        private void StartUnZippingProcess(object args)
         {
             // The argument array always comes from BuildArguments: index 0 is the archive path and
             // index 1 is the target folder.
-            ExtractInnerZipFilesRecursivly((string)((object[])args)[0], (string)((object[])args)[1]);
+            ExtractInnerZipFilesRecursively((string)((object[])args)[0], (string)((object[])args)[1]);
         }
 
         /// <summary>
@@ -256,7 +256,7 @@ namespace SyteVia.Common
         /// <see cref="OnFileFinishedExtracting"/>
         /// <see cref="OnProgressChanged"/>
         /// <see cref="OnExtractionFinished"/>
-        private void ExtractInnerZipFilesRecursivly(string extractFromFile, string extractToFolder)
+        private void ExtractInnerZipFilesRecursively(string extractFromFile, string extractToFolder)
         {
             FileStream outputStream = null;
             // A folder that was there before the run is not deleted on a stop.

@@ -448,9 +448,7 @@ namespace SyteVia.Common.Client
                 ms = int.Parse(strValue);
             }
 
-            DateTime returnDate = new DateTime(year, month, day, hour, minute, second, ms);
-
-            return returnDate;
+            return new DateTime(year, month, day, hour, minute, second, ms);
         }
 
         #endregion

@@ -86,11 +86,9 @@ namespace SyteVia.Common.Client
 		/// <returns></returns>
 		public static T CreateInstance<T>(string distributorName, string productName) where T : ClientAppSettingsBase
 		{
-			Type type = typeof(T);
 			// Activator here finds only public constructors. T needs a public (string, string)
 			// constructor, or this throws.
-			T returnVal = Activator.CreateInstance(type, distributorName, productName) as T;
-			return returnVal;
+			return Activator.CreateInstance(typeof(T), distributorName, productName) as T;
 		}
 
 		#endregion

@@ -124,7 +124,7 @@ namespace SyteVia.Common.Client
             return result;
         }
        
-        private const string ctestfname = @"/debug";
+        private const string DEBUG_FLAG = @"/debug";
 
         public static bool IsDebugRequested()
         {
@@ -144,7 +144,7 @@ namespace SyteVia.Common.Client
                     // The match is case-insensitive and must cover the whole argument, so "/DEBUG"
                     // counts but "/debug:1" does not. The program path in args[0] is checked as
                     // well.
-                    if (string.Compare(str, ctestfname, true) == 0)
+                    if (string.Compare(str, DEBUG_FLAG, true) == 0)
                     {
                         return true;
                     }
@@ -202,7 +202,7 @@ namespace SyteVia.Common.Client
                 {
                     newvalue += " ";
                 }
-                newvalue += "/debug";
+                newvalue += DEBUG_FLAG;
             }
             return newvalue;
         }

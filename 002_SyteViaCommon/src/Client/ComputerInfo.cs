@@ -26,7 +26,7 @@ namespace SyteVia.Common.Client
         private DriveInfo[] drives;
         private string processor;
         private int bitsPerPixel;
-        private int horzontalResolution;
+        private int horizontalResolution;
         private Version pixelShaderVersion;
         private string soundCard;
         private int verticalResolution;
@@ -605,7 +605,7 @@ namespace SyteVia.Common.Client
                 // Zero means not yet read. If several video controllers are present, the last one
                 // wins. On any WMI failure the primary screen's working-area width is used, which
                 // leaves out the taskbar.
-                if (horzontalResolution == 0)
+                if (horizontalResolution == 0)
                 {
                     try
                     {
@@ -613,16 +613,16 @@ namespace SyteVia.Common.Client
                         ManagementObjectSearcher MOS = new ManagementObjectSearcher(@"Select CurrentHorizontalResolution from Win32_VideoController");
                         foreach (ManagementObject MO in MOS.Get())
                         {
-                            horzontalResolution = Convert.ToInt32(MO["CurrentHorizontalResolution"].ToString());
+                            horizontalResolution = Convert.ToInt32(MO["CurrentHorizontalResolution"].ToString());
                         }
                     }
                     catch (Exception)
                     {
-                        horzontalResolution = System.Windows.Forms.Screen.PrimaryScreen.WorkingArea.Width;
+                        horizontalResolution = System.Windows.Forms.Screen.PrimaryScreen.WorkingArea.Width;
                     }
                 }
 
-                return horzontalResolution;
+                return horizontalResolution;
             }
         }
 

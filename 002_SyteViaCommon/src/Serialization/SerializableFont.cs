@@ -74,8 +74,7 @@ namespace SyteVia.Common.Serialization
             if (xmlSerializableFont == null) return null;
             // The Font constructor treats size in points here. A size of zero or less, or a null
             // name, makes the constructor throw instead of yielding null.
-            Font f = new Font(xmlSerializableFont.FontName, xmlSerializableFont.FontSize, xmlSerializableFont.FontStyle);
-            return f;
+            return new Font(xmlSerializableFont.FontName, xmlSerializableFont.FontSize, xmlSerializableFont.FontStyle);
         }
     }
 }

@@ -149,8 +149,7 @@ namespace SyteVia.Common.Types
                 // never has its parameterless Clone used here.
                 if (o is ITalroroCloneable)
                 {
-                    T obj = (T)((ITalroroCloneable)o).Clone(parameters);
-                    return obj;
+                    return (T)((ITalroroCloneable)o).Clone(parameters);
                 }
                 else if (o is ICloneable)
                 {
@@ -300,21 +299,18 @@ namespace SyteVia.Common.Types
                 // be shallower than requested.
                 if (o is IDeepCloneable)
                 {
-                    T obj = (T)((IDeepCloneable)o).DeepClone(parameters);
-                    return obj;
+                    return (T)((IDeepCloneable)o).DeepClone(parameters);
                 }
                 else if (o is ITalroroCloneable)
                 {
                     // This receives the parameters with IsDeepCopy already set, so a
                     // CloneableBase-derived target takes the DeepCopyFrom path inside
                     // CloneDefault.
-                    T obj = (T)((ITalroroCloneable)o).Clone(parameters);
-                    return obj;
+                    return (T)((ITalroroCloneable)o).Clone(parameters);
                 }
                 else if (o is ICloneable)
                 {
-                    T obj = (T)((ICloneable)o).Clone();
-                    return obj;
+                    return (T)((ICloneable)o).Clone();
                 }
                 else if (returnOriginalNonCloneable)
                 {
@@ -742,7 +738,7 @@ namespace SyteVia.Common.Types
                             // The mapped type is cast to CloneableBase on construction, so mapping
                             // to any type outside this hierarchy fails with an
                             // InvalidCastException at creation.
-                            t = (Type)parameters.TypeMap[t];
+                            t = parameters.TypeMap[t];
                         }
                     }
                 }
